@@ -1,0 +1,9 @@
+/// <summary>
+/// Numbering starts at 1, so a zero-initialised field names no event.
+/// </summary>
+public enum AN_SoomlaEventType {
+	SOOMLA_EVENT_STARTED 	= 1,
+	SOOMLA_EVENT_FINISHED 	= 2,
+	SOOMLA_EVENT_CNACELED 	= 3,
+	SOOMLA_EVENT_FAILED 	= 4
+}

@@ -1,0 +1,364 @@
+using System;
+using UnityEngine;
+
+public class CustomisationManager : MonoSingleton<CustomisationManager>
+{
+    public static bool overrideThemeOnce = false;
+
+    public Color customisableBGLocked;
+    public Color customisableBGUnlocked;
+
+    public Sprite lockedSprite;
+    public Sprite randomSprite;
+
+    [SerializeField]
+    private CustomisationAsset[] characters;
+
+    [SerializeField]
+    private CustomisationAsset[] trails;
+
+    [SerializeField]
+    private ThemeAsset[] themes;
+
+    /// <summary>
+    /// Indexes themes by the selected enum value, so a Random selection must be resolved before
+    /// reading it.
+    /// </summary>
+    public static ThemeAsset ThemeAssets { get { return MonoSingleton<CustomisationManager>.Instance.themes[(int)Settings.selectedTheme]; } }
+    public static ThemeAsset NormalThemeAssets { get { return MonoSingleton<CustomisationManager>.Instance.themes[(int)0]; } }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        LoadCustomisables();
+    }
+
+    private void OnDestroy()
+    {
+        SaveCustomisables();
+    }
+
+    public static CustomisationAsset GetCharacter()
+    {
+        return GetCharacter(Settings.PlayerCharacter);
+    }
+
+    #region Get Set LockStates and Themes
+    public static CustomisationAsset GetCharacter(Characters c)
+    {
+        if (c == Characters.Random)
+        {
+            // Picks 0 to 31 and steps down to the nearest unlocked character; index 0 is the
+            // fallback if none is found.
+            c = (Characters)UnityEngine.Random.Range(0, 32);
+            while (c > 0 && GetLockState(c) == LockState.Locked)
+            {
+                c--;
+            }
+        }
+        return MonoSingleton<CustomisationManager>.Instance.characters[(int)c];
+    }
+
+    public static CustomisationAsset GetTrail()
+    {
+        return GetTrail(Settings.PlayerTrail);
+    }
+
+    public static CustomisationAsset GetTrail(TrailType t)
+    {
+        if (t == TrailType.Random)
+        {
+            t = (TrailType)UnityEngine.Random.Range(0, 10);
+            while (t > 0 && GetLockState(t) == LockState.Locked)
+            {
+                t--;
+            }
+        }
+        return MonoSingleton<CustomisationManager>.Instance.trails[(int)t];
+    }
+
+    public static ThemeAsset GetTheme()
+    {
+        return GetTheme(Settings.selectedTheme);
+    }
+
+    public static ThemeAsset GetTheme(Themes t)
+    {
+        if (t == Themes.Random)
+        {
+            t = (Themes)UnityEngine.Random.Range(0, 7);
+            // The loop only continues while the theme is Xmas2015 and locked, so it steps back at
+            // most one place from it; other locked themes can still be returned.
+            while (t > 0 && GetLockState(t) == LockState.Locked && t == Themes.Xmas2015)
+            {
+                t--;
+            }
+        }
+        return MonoSingleton<CustomisationManager>.Instance.themes[(int)t];
+    }
+    public static LockState GetLockState(Characters c)
+    {
+        if (c == Characters.Random)
+            return LockState.Unlocked;
+        // Only the first 32 characters are stored; anything beyond counts as locked.
+        if ((int)c >= 32)
+            return LockState.Locked;
+        return MonoSingleton<CustomisationManager>.Instance.characters[(int)c].lockState;
+    }
+
+    public static LockState GetLockState(TrailType t)
+    {
+        if (t == TrailType.Random)
+            return LockState.Unlocked;
+        return MonoSingleton<CustomisationManager>.Instance.trails[(int)t].lockState;
+    }
+
+    public static LockState GetLockState(Themes t)
+    {
+        if (t == Themes.Random)
+            return LockState.Unlocked;
+        return MonoSingleton<CustomisationManager>.Instance.themes[(int)t].lockState;
+    }
+
+    public static void SetLockState(Characters c, LockState state)
+    {
+        if (c == Characters.Random)
+            return;
+        MonoSingleton<CustomisationManager>.Instance.characters[(int)c].lockState = state;
+        CALVAVEX_Analytics.LogEvent("Character", "Unlock", Enum.GetName(typeof(Characters), c));
+    }
+
+    public static void SetLockState(TrailType t, LockState state)
+    {
+        if (t == TrailType.Random)
+            return;
+        MonoSingleton<CustomisationManager>.Instance.trails[(int)t].lockState = state;
+        CALVAVEX_Analytics.LogEvent("Trail", "Unlock", Enum.GetName(typeof(TrailType), t));
+    }
+
+    public static void SetLockState(Themes t, LockState state)
+    {
+        if (t == Themes.Random)
+            return;
+        MonoSingleton<CustomisationManager>.Instance.themes[(int)t].lockState = state;
+        CALVAVEX_Analytics.LogEvent("Theme", "Unlock", Enum.GetName(typeof(Themes), t));
+    }
+
+    public static void SetTheme()
+    {
+        if (Settings.selectedTheme == Themes.Random)
+        {
+            Themes t = (Themes)UnityEngine.Random.Range(0, 7);
+            while (t > 0 && GetLockState(t) == LockState.Locked && t == Themes.Xmas2015)
+            {
+                t--;
+            }
+            SetTheme(t);
+        }
+        else
+        {
+            SetTheme(Settings.selectedTheme);
+        }
+    }
+
+    public static void SetTheme(Themes theme)
+    {
+        Settings.selectedTheme = theme;
+        // Out-of-range values fall back to Normal before the menu applies the theme.
+        if (Settings.selectedTheme < (Themes)(0) || (int)Settings.selectedTheme >= 7)
+            Settings.selectedTheme = Themes.Normal;
+
+        MainMenu menu = UIStateManager.GetMenu(UIMenus.MainMenu) as MainMenu;
+        menu.SetTheme();
+
+        // The Xmas theme forces an Xmas character and the Double trail; every other theme forces
+        // ThreeLine.
+        if (theme == Themes.Xmas2015)
+        {
+            if (Settings.PlayerCharacter != Characters.Xmas2015Reindeer && Settings.PlayerCharacter != Characters.Xmas2015Santa && Settings.PlayerCharacter != Characters.Xmas2015SantaSki)
+            {
+                Settings.PlayerCharacter = Characters.Xmas2015SantaSki;
+            }
+            Settings.PlayerTrail = TrailType.Double;
+        }
+        else
+        {
+            Settings.PlayerTrail = TrailType.ThreeLine;
+        }
+
+        MonoSingleton<UIMoon>.Instance.SetTrailTheme();
+    }
+    #endregion
+
+    /// <summary>
+    /// Format is ":c:" and 32 character digits, ":t:" and 10 trail digits, ":z:" and 7 theme
+    /// digits, one LockState digit each, so each state must stay below 10.
+    /// </summary>
+    public static void SaveCustomisables()
+    {
+        string toStore = ":c:";
+        for (int c = 0; c < 32; c++)
+        {
+            toStore += (int)MonoSingleton<CustomisationManager>.Instance.characters[c].lockState;
+        }
+        toStore += ":t:";
+        for (int t = 0; t < 10; t++)
+        {
+            toStore += ((int)MonoSingleton<CustomisationManager>.Instance.trails[t].lockState);
+        }
+        toStore += ":z:";
+        for (int t = 0; t < 7; t++)
+        {
+            toStore += ((int)MonoSingleton<CustomisationManager>.Instance.themes[t].lockState);
+        }
+        PlayerPrefs.SetString("customise", toStore);
+    }
+
+    public static void LoadCustomisables()
+    {
+        string s = PlayerPrefs.GetString("customise", string.Empty);
+        bool loadChar = false, loadTrail = false, loadTheme = false;
+        int startOffset = 0;
+        for (int i = 0; i < s.Length; i++)
+        {
+            if (s[i] == ':')
+            {
+                loadChar = loadTrail = loadTheme = false;
+                // Reads one character past the colon and skips the tag's closing colon; the digits
+                // after it index from startOffset.
+                if (s[i + 1] == 'c')
+                    loadChar = true;
+                else if (s[i + 1] == 't')
+                    loadTrail = true;
+                else if (s[i + 1] == 'z')
+                    loadTheme = true;
+                i += 2;
+                startOffset = i + 1;
+            }
+            else if (loadChar)
+            {
+                MonoSingleton<CustomisationManager>.Instance.characters[i - startOffset].lockState = (LockState)(int.Parse(s[i].ToString()));
+            }
+            else if (loadTrail)
+            {
+                MonoSingleton<CustomisationManager>.Instance.trails[i - startOffset].lockState = (LockState)(int.Parse(s[i].ToString()));
+            }
+            else if (loadTheme)
+            {
+                MonoSingleton<CustomisationManager>.Instance.themes[i - startOffset].lockState = (LockState)(int.Parse(s[i].ToString()));
+            }
+        }
+        // Run after loading so conditions met before the last save show as unlockable.
+        CheckUnlocks();
+    }
+
+    #region Unlocks
+    public static void CheckUnlocks()
+    {
+        bool unlockedChars = false, unlockedTrails = false, unlockedThemes = false;
+
+        for (int i = 0; i < MonoSingleton<CustomisationManager>.Instance.characters.Length; i++)
+        {
+            if (MonoSingleton<CustomisationManager>.Instance.characters[i].lockState == LockState.Locked)
+            {
+                // A distance condition of zero means unlocked from the start, with no unlock
+                // alert.
+                if (MonoSingleton<CustomisationManager>.Instance.characters[i].unlockCondition == CustomisableCondition.DISTANCE && MonoSingleton<CustomisationManager>.Instance.characters[i].distance == 0)
+                {
+                    SetLockState((Characters)i, LockState.Unlocked);
+                }
+                else if (MonoSingleton<CustomisationManager>.Instance.characters[i].CanUnlock())
+                {
+                    // Met conditions become Unlockable rather than Unlocked, leaving the final
+                    // unlock to the player and raising the alert.
+                    SetLockState((Characters)i, LockState.Unlockable);
+                    unlockedChars = true;
+                }
+            }
+            else if (MonoSingleton<CustomisationManager>.Instance.characters[i].lockState == LockState.Unlockable)
+            {
+                unlockedChars = true;
+            }
+        }
+
+        for (int i = 0; i < MonoSingleton<CustomisationManager>.Instance.trails.Length; i++)
+        {
+            if (MonoSingleton<CustomisationManager>.Instance.trails[i].lockState == LockState.Locked)
+            {
+                if (MonoSingleton<CustomisationManager>.Instance.trails[i].unlockCondition == CustomisableCondition.DISTANCE && MonoSingleton<CustomisationManager>.Instance.trails[i].distance == 0)
+                {
+                    SetLockState((TrailType)i, LockState.Unlocked);
+                }
+                else if (MonoSingleton<CustomisationManager>.Instance.trails[i].CanUnlock())
+                {
+                    SetLockState((TrailType)i, LockState.Unlockable);
+                    unlockedTrails = true;
+                }
+            }
+            else if (MonoSingleton<CustomisationManager>.Instance.trails[i].lockState == LockState.Unlockable)
+            {
+                unlockedTrails = true;
+            }
+        }
+
+        for (int i = 0; i < MonoSingleton<CustomisationManager>.Instance.themes.Length; i++)
+        {
+            if (MonoSingleton<CustomisationManager>.Instance.themes[i].lockState == LockState.Locked)
+            {
+                if (MonoSingleton<CustomisationManager>.Instance.themes[i].unlockCondition == CustomisableCondition.DISTANCE && MonoSingleton<CustomisationManager>.Instance.themes[i].distance == 0)
+                {
+                    SetLockState((Themes)i, LockState.Unlocked);
+                }
+                else if (MonoSingleton<CustomisationManager>.Instance.themes[i].CanUnlock())
+                {
+                    SetLockState((Themes)i, LockState.Unlockable);
+                    // Newly unlockable theme index 2 queues a one-off switch to Xmas2015 applied
+                    // by CheckOverrides.
+                    if (i == 2) SetOverrideTheme(Themes.Xmas2015);
+                    unlockedThemes = true;
+                }
+            }
+            else if (MonoSingleton<CustomisationManager>.Instance.themes[i].lockState == LockState.Unlockable)
+            {
+                unlockedThemes = true;
+            }
+        }
+
+        SetUnlockAlert(unlockedChars || unlockedTrails || unlockedThemes, MonoSingleton<CustomisationManager>.Instance.newUnlockAlerts);
+        SetUnlockAlert(unlockedChars, MonoSingleton<CustomisationManager>.Instance.characterUnlockAlerts);
+        SetUnlockAlert(unlockedTrails, MonoSingleton<CustomisationManager>.Instance.trailUnlockAlerts);
+        SetUnlockAlert(unlockedThemes, MonoSingleton<CustomisationManager>.Instance.themeUnlockAlerts);
+    }
+    private static Themes chosenOverrideTheme;
+    public static void SetOverrideTheme(Themes theme)
+    {
+        overrideThemeOnce = true;
+        chosenOverrideTheme = theme;
+
+    }
+    public static void CheckOverrides()
+    {
+        // overrideThemeOnce is not cleared here, so each call reapplies the theme.
+        if (overrideThemeOnce) SetTheme(chosenOverrideTheme);
+    }
+    #endregion
+    #region Unlock Notifications
+    [SerializeField]
+    private GameObject[] newUnlockAlerts;
+
+    [SerializeField]
+    private GameObject[] characterUnlockAlerts;
+    [SerializeField]
+    private GameObject[] trailUnlockAlerts;
+    [SerializeField]
+    private GameObject[] themeUnlockAlerts;
+
+    public static void SetUnlockAlert(bool visible, GameObject[] gos)
+    {
+        for (int i = 0; i < gos.Length; i++)
+        {
+            gos[i].SetActive(visible);
+        }
+    }
+    #endregion
+}

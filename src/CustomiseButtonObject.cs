@@ -1,0 +1,110 @@
+using UnityEngine;
+
+public class CustomiseButtonObject : MonoBehaviour {
+
+	[HideInInspector]
+	public CustomiseMenu menu;
+	[HideInInspector]
+	public CustomiseButton customiseButton;
+
+	[HideInInspector]
+	public CustomisationAsset asset;
+
+	[SerializeField]
+	private GameObject lockedContainer;
+	[SerializeField]
+	private GameObject unlockedContainer;
+	public UISprite bg;
+	public UI2DSprite icon;
+	public UILabel requirement;
+	public UISprite highlight;
+	public UISprite newHighlight;
+	public UISprite alertHighlight;
+
+	public UI2DSprite lockedIcon;
+	public UILabel flavourText;
+
+	[SerializeField]
+	private UIButton uiButton;
+
+	public void SetData (CustomisationAsset asset)
+	{
+		this.asset = asset;
+
+		icon.sprite2D = asset.thumbnail;
+		SetButtonHighlight(false, false);
+	}
+
+	public void SetRequirementText(bool unlocked)
+	{
+		if(asset == null) return;
+
+		if(unlocked)
+		{
+			requirement.text = asset.assetName;
+		}
+		else
+		{
+			switch(asset.unlockCondition)
+			{
+				case UnlockCondition.Distance:
+					requirement.text = asset.distance.ToString();
+					// A distance of zero has no requirement, so the button unlocks itself as soon
+					// as its locked text is shown.
+					if(asset.distance == 0) customiseButton.SetLockedState(LockState.Unlocked);
+					break;
+				case UnlockCondition.Date:
+					requirement.text = asset.GetDateRequirementString();
+					break;
+				case UnlockCondition.Special:
+					requirement.text = "Special";
+					break;
+			}
+		}
+	}
+
+	public void Select(bool selected)
+	{
+		// Keeps the newly-unlocked marker as it is while changing selection.
+		SetButtonHighlight(selected, newHighlight.enabled);
+
+		if(selected) menu.SetLastSelected(this);
+	}
+
+	public void Pressed()
+	{
+		customiseButton.ButtonSelected();
+
+		Select(true);
+	}
+
+	public void SetButtonLocked(bool enabled)
+	{
+		uiButton.enabled = enabled;
+
+		lockedContainer.SetActive(!enabled);
+		unlockedContainer.SetActive(enabled);
+
+		// Note the colour choice: enabled (unlocked) uses customisableBGLocked, locked uses
+		// customisableBGUnlocked.
+		bg.color = enabled? MonoSingleton<CustomisationManager>.Instance.customisableBGLocked : 
+							MonoSingleton<CustomisationManager>.Instance.customisableBGUnlocked;
+	}
+
+	public void SetButtonHighlight(bool selected, bool newlyUnlocked)
+	{
+		highlight.enabled = selected;
+		// The new-item marker is hidden while selected, and the alert follows it.
+		newHighlight.enabled = !selected && newlyUnlocked;
+
+		alertHighlight.gameObject.SetActive(newHighlight.enabled);
+	}
+
+	public void SetButtonHighlight(bool selected, bool newlyUnlocked, Color newlyUnlockedColour)
+	{
+		SetButtonHighlight(selected, newlyUnlocked);
+
+		newHighlight.color = newlyUnlockedColour;
+		alertHighlight.color = newlyUnlockedColour;
+	}
+}

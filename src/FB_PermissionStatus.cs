@@ -1,0 +1,7 @@
+/// <summary>
+/// Granted is 0, so an unset status reads as Granted.
+/// </summary>
+public enum FB_PermissionStatus  {
+	Granted,
+	Declined
+}

@@ -1,0 +1,11 @@
+/// <summary>
+/// Not in declaration order by value: SERVICE_UPDATING is 18, SERVICE_INVALID is 9.
+/// </summary>
+public enum GP_PlayServicesStatus {
+	SUCCESS = 0,
+	SERVICE_MISSING = 1,
+	SERVICE_UPDATING = 18,
+	SERVICE_VERSION_UPDATE_REQUIRED = 2,
+	SERVICE_DISABLED = 3,
+	SERVICE_INVALID = 9
+}

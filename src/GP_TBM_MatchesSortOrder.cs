@@ -1,0 +1,7 @@
+/// <summary>
+/// MOST_RECENT_FIRST is 0, so an unset sort order uses it.
+/// </summary>
+public enum GP_TBM_MatchesSortOrder  {
+	SORT_ORDER_MOST_RECENT_FIRST,
+	SORT_ORDER_SOCIAL_AGGREGATION
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+
+public class Grapple : BaseEntity
+{
+	public Transform parent;
+	LineRenderer lr;
+	public Vector3 parentPos;
+
+	protected override void Awake()
+	{
+		base.Awake();
+		lr = GetComponent<LineRenderer>();
+	}
+
+	public void HandleUpdate()
+	{
+		// Draws the rope from the grapple head back to the ship.
+		lr.SetPosition(0, transform.position);
+		lr.SetPosition(1, parent.position);
+	}
+
+	public void SetColor(Color c)
+	{
+		renderer.color = c;
+		lr.material.color = c;
+	}
+}
