@@ -99,7 +99,7 @@ public class AchievementManager
     {
         // Outside Casual mode this does nothing, so other modes never unlock achievements through
         // here.
-        if (Settings.GameMode == GameMode.Casual)
+        if (Settings.GameMode == GameMode.SinglePlayer)
             SetAchievementValue(achievement, int.MaxValue, true);
     }
 
@@ -176,7 +176,7 @@ class Achievement
 
     private void Unlock()
     {
-        if (CALVAVEXWrappersCore.LogLevel >= LoggingLevel.STANDARD)
+        if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings)
             Debug.Log("Achievements Unlocked: " + type);
         val = maxValue;
         UnlockOnPlaystore();

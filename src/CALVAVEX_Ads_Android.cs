@@ -40,7 +40,7 @@ public class CALVAVEX_Ads_Android : CALVAVEX_Ads
 		GoogleMobileAd.SetBannersUnitID(adMobBannerID, "", "");
 		GoogleMobileAd.SetInterstisialsUnitID(adMobInterstitialID, "", "");
 
-		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Info) Debug.Log("CALVAVEX Ads: Initialised - Android");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX Ads: Initialised - Android");
 	}
 
 	protected override void L_SetUpCallbacks()
@@ -59,7 +59,7 @@ public class CALVAVEX_Ads_Android : CALVAVEX_Ads
 		// behind.
 		bannerID = -1;
 		GADBannerSize bannerType = GADBannerSize.BANNER;
-		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Ads: Creating banner - AdMob - " + System.Enum.GetName(typeof(GADBannerSize), bannerType));
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Ads: Creating banner - AdMob - " + System.Enum.GetName(typeof(GADBannerSize), bannerType));
 		GoogleMobileAdBanner banner = GoogleMobileAd.CreateAdBanner(TextAnchor.LowerCenter, bannerType);
 		bannerID = banner.id;
 	}
@@ -68,19 +68,19 @@ public class CALVAVEX_Ads_Android : CALVAVEX_Ads
 	{
 		// Assumes L_CreateBanner has already produced a valid bannerID.
 		GoogleMobileAd.GetBanner(bannerID).Show();
-		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Ads: Showing Banner");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Ads: Showing Banner");
 	}
 
 	protected override void L_HideBanner()
 	{
 		GoogleMobileAd.GetBanner(bannerID).Hide();
-		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Ads: Hiding Banner");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Ads: Hiding Banner");
 	}
 
 	protected override void L_DestroyBanner()
 	{
 		GoogleMobileAd.DestroyBanner(bannerID);
-		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Ads: Destroying Banner");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Ads: Destroying Banner");
 		// Resets the id so later show or hide calls do not address a destroyed banner.
 		bannerID = -1;
 	}
@@ -88,7 +88,7 @@ public class CALVAVEX_Ads_Android : CALVAVEX_Ads
 	protected override void L_CacheInterstitial()
 	{
 		GoogleMobileAd.LoadInterstitialAd();
-		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Ads: Caching Interstitial - AdMob");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Ads: Caching Interstitial - AdMob");
 	}
 
 	protected override bool L_IsInterstitialCached()
@@ -99,7 +99,7 @@ public class CALVAVEX_Ads_Android : CALVAVEX_Ads
 	protected override void L_ShowInterstitial()
 	{
 		GoogleMobileAd.ShowInterstitialAd();
-		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Ads: Showing Interstitial - AdMob");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Ads: Showing Interstitial - AdMob");
 	}
 
 	/// <summary>

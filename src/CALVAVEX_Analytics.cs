@@ -23,7 +23,7 @@ public class CALVAVEX_Analytics : MonoBehaviour
 		Instance.onConnectionResult = connectionResults;
 
 		if (Instance == null) {
-			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Info) Debug.Log("CALVAVEX Analytics: Instantiation failed");
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX Analytics: Instantiation failed");
 			if (connectionResults != null) connectionResults(false);
 			IsInitialised = false;
 		}
@@ -45,7 +45,7 @@ public class CALVAVEX_Analytics : MonoBehaviour
 		// Events are dropped, not queued, until a connection has been reported.
 		if (!IsConnected) 
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Analytics: Analytics not connected");
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Analytics: Analytics not connected");
 			return;
 		}
 		Instance.L_LogEvent(category, action, label, value);
@@ -56,7 +56,7 @@ public class CALVAVEX_Analytics : MonoBehaviour
 	{
 		if (!IsConnected) 
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Analytics: Analytics not connected");
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Analytics: Analytics not connected");
 			return;
 		}
 		Instance.L_LogScreen(screenName);
@@ -65,14 +65,14 @@ public class CALVAVEX_Analytics : MonoBehaviour
 	#region Callbacks
 	protected void C_ConnectionSuccessful()
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Analytics: Connection Successful");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Analytics: Connection Successful");
 		IsConnected = true;
 		if (onConnectionResult != null) onConnectionResult(true);
 	}
 
 	protected void C_ConnectionFailed(string error)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Info) Debug.Log("CALVAVEX Analytics: Connection Failed - " + error);
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX Analytics: Connection Failed - " + error);
 		IsConnected = false;
 		if (onConnectionResult != null) onConnectionResult(false);
 	}
@@ -85,17 +85,17 @@ public class CALVAVEX_Analytics : MonoBehaviour
 	/// </summary>
 	protected virtual void L_Initialise(string ID)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Analytics: Initialised - No Plugin");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Analytics: Initialised - No Plugin");
 	}
 
 	protected virtual void L_LogEvent(string category, string action, string label = null, long? value = null)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Analytics: Initialised - No Plugin");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Analytics: Initialised - No Plugin");
 
 	}
 	protected virtual void L_LogScreen(string screen)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Analytics: Initialised - No Plugin");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Analytics: Initialised - No Plugin");
 	}
 	#endregion
 }

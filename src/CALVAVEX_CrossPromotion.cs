@@ -119,13 +119,13 @@ public class CALVAVEX_CrossPromotion : MonoBehaviour
 					// the banner counts as a click-through.
 					if (Mathf.Abs(residual.x - crossButton.position.x) < 0.1f) {
 						if (Mathf.Abs(residual.y - crossButton.position.y) < 0.1f) {
-							if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Cross Promotion: Closed without openning link.");
+							if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Cross Promotion: Closed without openning link.");
 							CloseBanner();
 							return;
 						}
 					}
 
-					if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Cross Promotion: Opened link to cross promotion\n" + linkURL);
+					if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Cross Promotion: Opened link to cross promotion\n" + linkURL);
 					GoToLink();
 					CloseBanner();
 				}
@@ -188,18 +188,18 @@ public class CALVAVEX_CrossPromotion : MonoBehaviour
 		// First time opening the game shouldn't be immediately show the cross promo
 		if (PlayerPrefs.GetInt("CrossPromoTimeFirst", 0) == 0) {
 			PlayerPrefs.SetInt("CrossPromoTimeFirst", 1);
-			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Cross Promotion: Aborted early - First time app started (We won't bother players until second attempt)");
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Cross Promotion: Aborted early - First time app started (We won't bother players until second attempt)");
 			return;
 		}
 		if (!IsPastCooldown(out tempCooldownRemaining)) {
-			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Cross Promotion: Aborted early - Cooldown remaining: " + tempCooldownRemaining);
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Cross Promotion: Aborted early - Cooldown remaining: " + tempCooldownRemaining);
 			// Closing here also rewrites the stored view time, which restarts the cooldown.
 			Instance.CloseBanner();
 			return;
 		}
 
 		if (string.IsNullOrEmpty(Instance.bannerURL) || string.IsNullOrEmpty(Instance.linkURL)) {
-			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Cross Promotion: Aborted early - Image URL or link URL empty");
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Cross Promotion: Aborted early - Image URL or link URL empty");
 			return;
 		}
 
@@ -217,14 +217,14 @@ public class CALVAVEX_CrossPromotion : MonoBehaviour
 		WWW imageWWW = new WWW(bannerURL);
 		yield return imageWWW;
 		if (!string.IsNullOrEmpty(imageWWW.error)) {
-			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Info) Debug.Log("CALVAVEX Cross Promotion: Closed - Could not get cross promo image\n" + bannerURL + "\nError: " + imageWWW.error);
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX Cross Promotion: Closed - Could not get cross promo image\n" + bannerURL + "\nError: " + imageWWW.error);
 			// A failed load still goes through CloseBanner, so the cooldown restarts as if the
 			// banner had been seen.
 			CloseBanner();
 			yield break;
 		}
 		if (imageWWW.texture == null) {
-			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Info) Debug.Log("CALVAVEX Cross Promotion: Closed - Cross promo image corrupted or misssing\n" + bannerURL);
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX Cross Promotion: Closed - Cross promo image corrupted or misssing\n" + bannerURL);
 			CloseBanner();
 			yield break;
 		}
@@ -287,7 +287,7 @@ public class CALVAVEX_CrossPromotion : MonoBehaviour
 	public static void Abort()
 	{
 		if (Instance == null || !IsBannerOpen)  return;
-		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Debug) Debug.Log("CALVAVEX Cross Promotion: Cross promotion aborted");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Cross Promotion: Cross promotion aborted");
 		Instance.StopAllCoroutines();
 		Instance.CloseBanner();
 	}

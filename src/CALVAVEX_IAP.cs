@@ -92,7 +92,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 		//-----------------------------------------------------------------
 		if (Instance == null)
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.FAIL) Debug.Log("CALVAVEX IAP: Instantiation failed");
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX IAP: Instantiation failed");
 			if (connectionResults != null) connectionResults(false);
 			IsInitialised = false;
 			return;
@@ -103,23 +103,23 @@ public class CALVAVEX_IAP : MonoBehaviour
 		//-----------------------------------------------------------------
 		if (productSKUs == null || productSKUs.Length == 0)
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.ERROR) Debug.Log("CALVAVEX IAP: Initialisation Warning - Product SKUs have not been defined.\n" +
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings) Debug.Log("CALVAVEX IAP: Initialisation Warning - Product SKUs have not been defined.\n" +
 			                                                            "Will not be able to make purchases");
 		}
 		else
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Initialisation - " + productSKUs.Length + " product SKUs defined");
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Initialisation - " + productSKUs.Length + " product SKUs defined");
 			
 			for (int i = 0; i < productSKUs.Length; i++)
 			{
 				if (purchases.ContainsKey(productSKUs[i]))
 				{
-					if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.ERROR) Debug.Log("CALVAVEX IAP: Initialisation Warning - A product SKU has been referenced more than once\n" +
+					if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings) Debug.Log("CALVAVEX IAP: Initialisation Warning - A product SKU has been referenced more than once\n" +
 					                                                             "The duplicate will be ignored");
 				}
 				else
 				{
-					if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Initialisation - Product SKU added: " + productSKUs[i]);
+					if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Initialisation - Product SKU added: " + productSKUs[i]);
 					
 					purchases.Add(productSKUs[i], false);
 				}
@@ -170,13 +170,13 @@ public class CALVAVEX_IAP : MonoBehaviour
 	{
 		if (purchases.ContainsKey(sku))
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Is Product Purchased - Product '" + sku + ": " + (purchases[sku] ? "Yes" : "No"));
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Is Product Purchased - Product '" + sku + ": " + (purchases[sku] ? "Yes" : "No"));
 			
 			return purchases[sku];
 		}
 		else
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.ERROR) Debug.Log("CALVAVEX IAP: Is Product Purchased Error - Product '" + sku + "' not found");
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings) Debug.Log("CALVAVEX IAP: Is Product Purchased Error - Product '" + sku + "' not found");
 			
 			return false;
 		}
@@ -195,7 +195,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 		//-----------------------------------------------------------------
 		if (!IsConnected)
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.ERROR) Debug.Log("CALVAVEX IAP: Purchase Product - No Connection");
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings) Debug.Log("CALVAVEX IAP: Purchase Product - No Connection");
 			
 			if (purchaseResults != null) purchaseResults(false);
 			return;
@@ -218,7 +218,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 		//-----------------------------------------------------------------
 		if (!IsConnected)
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.ERROR) Debug.Log("CALVAVEX IAP: Consume Product - No Connection");
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings) Debug.Log("CALVAVEX IAP: Consume Product - No Connection");
 			
 			if (consumeResults != null) consumeResults(false);
 			return;
@@ -241,7 +241,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 		//-----------------------------------------------------------------
 		if (!IsConnected)
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.ERROR) Debug.Log("CALVAVEX IAP: Restore Purchases - No Connection");
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings) Debug.Log("CALVAVEX IAP: Restore Purchases - No Connection");
 			
 			if (restorePurchasesResults != null) restorePurchasesResults(false);
 			return;
@@ -264,7 +264,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 	//	Called if the IAP connection was opened successfully
 	protected void C_ConnectionSuccessful()
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Connection Successful");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Connection Successful");
 		
 		//Record success
 		IsConnected = true;
@@ -277,7 +277,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 	//	Called if the IAP connection was opened failed
 	protected void C_ConnectionFailed(string error)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.FAIL) Debug.Log("CALVAVEX IAP: Connection Failed - " + error);
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX IAP: Connection Failed - " + error);
 		
 		//Record the fail
 		IsConnected = false;
@@ -297,7 +297,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 	{
 		if (purchases.ContainsKey(sku))
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Purchase Successful - " + sku);
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Purchase Successful - " + sku);
 			
 			purchases[sku] = true;
 		}
@@ -318,7 +318,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 	//	Called if the purchase was not successful
 	protected void C_PurchaseFailed(string error)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.FAIL) Debug.Log("CALVAVEX IAP: Purchase Failed - " + error);
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX IAP: Purchase Failed - " + error);
 		
 		//Run calls if any are needed
 		//-----------------------------------------------------------------
@@ -335,7 +335,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 	//	Called if the purchase was successfully consumed
 	protected void C_ConsumeSuccessful(string sku)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Consume Successful - " + sku);
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Consume Successful - " + sku);
 		
 		//Run calls if any are needed
 		//-----------------------------------------------------------------
@@ -347,7 +347,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 	//	Called if the consume process was unsuccessful
 	protected void C_ConsumeFailed(string error)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.FAIL) Debug.Log("CALVAVEX IAP: Consume Failed - " + error);
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX IAP: Consume Failed - " + error);
 		
 		//Run calls if any are needed
 		//-----------------------------------------------------------------
@@ -364,7 +364,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 	//	Called if the purchases were successfully restored
 	protected void C_RestorePurchasesSuccessful()
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Restore Purchases Successful");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Restore Purchases Successful");
 		
 		//Run calls if any are needed
 		//-----------------------------------------------------------------
@@ -376,7 +376,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 	//	Called if the purchases could not be restored
 	protected void C_RestorePurchasesFailed(string error)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.FAIL) Debug.Log("CALVAVEX IAP: Restore Purchases Failed - " + error);
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX IAP: Restore Purchases Failed - " + error);
 		
 		//Run calls if any are needed
 		//-----------------------------------------------------------------
@@ -392,7 +392,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 	//	L_Initialise
 	protected virtual void L_Initialise(string ID)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Initialised - No Plugin");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Initialised - No Plugin");
 	}
 	
 	
@@ -408,7 +408,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 	//	Used to prompt the user to make a purchase
 	protected virtual void L_PurchaseProduct(string productSKU)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Purchase Product - No Plugin");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Purchase Product - No Plugin");
 	}
 	
 	
@@ -416,7 +416,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 	//	Called to consume an a particular product
 	protected virtual void L_ConsumeProduct(string productSKU)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Consume Product - No Plugin");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Consume Product - No Plugin");
 	}
 	
 	
@@ -424,7 +424,7 @@ public class CALVAVEX_IAP : MonoBehaviour
 	//	Prompts the store to check for product restoration options
 	protected virtual void L_RestorePurchases()
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Restore purchases - No Plugin");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Restore purchases - No Plugin");
 	}
 	//============================================================================
 }

@@ -12,7 +12,7 @@ public class CALVAVEX_IAP_Android : CALVAVEX_IAP
 		//Stop initialisation if there's no ID set
 		if (string.IsNullOrEmpty(ID))
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.FAIL) Debug.Log("CALVAVEX IAP: Android Plugins Not Initialised\n" +
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX IAP: Android Plugins Not Initialised\n" +
 			                                                           "Requires Google Game Services public key");
 			return;
 		}
@@ -60,7 +60,7 @@ public class CALVAVEX_IAP_Android : CALVAVEX_IAP
 	//	Prompts the store to check for product restoration options - (Not implemented on Google Play. Purchases are evaluated on store initialisation)
 	protected override void L_RestorePurchases()
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.ERROR) Debug.Log("Google Play Store does not support restoring purchases - Purchases are automatically evaluated when store is loaded");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings) Debug.Log("Google Play Store does not support restoring purchases - Purchases are automatically evaluated when store is loaded");
 		C_RestorePurchasesSuccessful();
 	}
 	//============================================================================
@@ -76,14 +76,14 @@ public class CALVAVEX_IAP_Android : CALVAVEX_IAP
 	{
 		if (result.isSuccess)
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: IAP initialised. Loading products...");
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: IAP initialised. Loading products...");
 			
 			//Load the Google Product Details
 			AndroidInAppPurchaseManager.Instance.RetrieveProducDetails();
 		} 
 		else 
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.FAIL) Debug.Log("CALVAVEX IAP: Error initialising IAP. Error: " + result.message);
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX IAP: Error initialising IAP. Error: " + result.message);
 		}
 	}
 	
@@ -99,13 +99,13 @@ public class CALVAVEX_IAP_Android : CALVAVEX_IAP
 		//Let the user know if there's any problems
 		if (results.Count == 0)
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.ERROR) Debug.Log("CALVAVEX IAP: Inventory Query Warning - No product queries were returned. Did you add them on Init?");
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings) Debug.Log("CALVAVEX IAP: Inventory Query Warning - No product queries were returned. Did you add them on Init?");
 		}
 		else if (results.Count == GetProducts().Length)
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Inventory Query - All products queried were returned");
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Inventory Query - All products queried were returned");
 		}
-		else if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.ERROR)
+		else if (CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings)
 		{
 			string warning = "CALVAVEX IAP: Inventory Query Warning - Not all product queries were returned.\n" +
 				"Returned products were ";
@@ -131,11 +131,11 @@ public class CALVAVEX_IAP_Android : CALVAVEX_IAP
 			{
 				purchases[results[i].SKU] = (results[i].state == GooglePurchaseState.PURCHASED);
 				
-				if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log ("CALVAVEX IAP: Purchase Info - '" + results[i].SKU + "' purchased: " + (purchases[results[i].SKU] ? "Yes" : "No"));
+				if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log ("CALVAVEX IAP: Purchase Info - '" + results[i].SKU + "' purchased: " + (purchases[results[i].SKU] ? "Yes" : "No"));
 			}
 			else
 			{
-				if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Purchase Info Failed - ID '" + results[i].SKU + "' not found");
+				if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Purchase Info Failed - ID '" + results[i].SKU + "' not found");
 			}
 		}
 		

@@ -78,7 +78,7 @@ public class CALVAVEX_Messages : MonoBehaviour
 			//-----------------------------------------------------------------
 			if (Instance == null)
 			{
-				if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.FAIL) Debug.Log("CALVAVEX Messages: Instantiation failed");
+				if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX Messages: Instantiation failed");
 				return;
 			}
 			
@@ -133,7 +133,7 @@ public class CALVAVEX_Messages : MonoBehaviour
 		//If the game is already rated, don't bother triggering the rate game message (use a force boolean to override this)
 		if (!ignoreAlreadyRated && PlayerPrefs.GetInt(gameRatedStorage, 0) == 1)
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log ("CALVAVEX Messages: Rate Game - Game already rated\n" +
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log ("CALVAVEX Messages: Rate Game - Game already rated\n" +
 			                                                             "Set <forceEvenIfRated> to allow more rating requests");
 
 			return false;
@@ -143,7 +143,7 @@ public class CALVAVEX_Messages : MonoBehaviour
 		//Don't bother continuing if the maximum rating requests for the game have already been made (use the force boolean to override this)
 		if (!ignoreMaxRequests && PlayerPrefs.GetInt(gameRateCountStorage, 0) >= maxRatingRequests)
 		{
-			if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX Messages: Rate Game - Greater than " + maxRatingRequests + " requests have been made\n" +
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Messages: Rate Game - Greater than " + maxRatingRequests + " requests have been made\n" +
 			                                                          "Set <forceEvenIfRated> to allow more rating requests");
 			
 			return false;
@@ -170,17 +170,17 @@ public class CALVAVEX_Messages : MonoBehaviour
 	//============================================================================
 	public static void ShowLocalNotification(string title, string bodyText, int delaySeconds, string tickerText = "", string returnString = "", int returnInt = -1)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.FAIL) Debug.Log ("CALVAVEX Messages: Show Notification - Local notifications not implemented yet");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log ("CALVAVEX Messages: Show Notification - Local notifications not implemented yet");
 	}
 
 	public static void CancelNotification(string title)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.FAIL) Debug.Log("CALVAVEX Messages: Cancel Notification - Local notifications not implemented yet");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX Messages: Cancel Notification - Local notifications not implemented yet");
 	}
 
 	public static void WasAppStartedFromNotification(System.Action<string, int> callback)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.FAIL) Debug.Log("CALVAVEX Messages: Opened From Notification - Local notifications not implemented yet");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX Messages: Opened From Notification - Local notifications not implemented yet");
 	}
 	//============================================================================
 	
@@ -192,7 +192,7 @@ public class CALVAVEX_Messages : MonoBehaviour
 	//	C_MessageClosed
 	protected void C_MessageClosed()
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX Messages: Message Closed");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Messages: Message Closed");
 		if (onMessageClosed != null) onMessageClosed();
 	}
 	
@@ -201,7 +201,7 @@ public class CALVAVEX_Messages : MonoBehaviour
 	//	Called when the <positive> option was selected
 	protected void C_DialogueConfirmed()
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX Messages: Dialogue Confirmed");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Messages: Dialogue Confirmed");
 		if (onDialogueClosed != null) onDialogueClosed(true);
 	}
 	
@@ -210,7 +210,7 @@ public class CALVAVEX_Messages : MonoBehaviour
 	//	Called if the dialogue was cancelled
 	protected void C_DialogueCancelled()
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX Messages: Dialogue Cancelled");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Messages: Dialogue Cancelled");
 		if (onDialogueClosed != null) onDialogueClosed(false);
 	}
 
@@ -219,7 +219,7 @@ public class CALVAVEX_Messages : MonoBehaviour
 	//	Called when the rate game box has been closed by any method
 	protected void C_RateGameResponse(RateResponse response)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX Messages: Rate Game Response - " + System.Enum.GetName(typeof(RateResponse), response));
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Messages: Rate Game Response - " + System.Enum.GetName(typeof(RateResponse), response));
 		
 		//Record that it's been rated unless the user asked to be reminded later.
 		//The user may have rated elsewhere (e.g. Google Play), so don't make any assumptions
@@ -253,7 +253,7 @@ public class CALVAVEX_Messages : MonoBehaviour
 	//	Shows a message with a single action button
 	protected virtual void L_ShowMessage(string title, string body, string closeButton)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Show Message - No Plugin");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Show Message - No Plugin");
 	}
 	
 	
@@ -261,7 +261,7 @@ public class CALVAVEX_Messages : MonoBehaviour
 	//	Shows a dialogue box with a positive and negative option
 	protected virtual void L_ShowDialogue(string title, string body, string positiveButton, string negativeButton)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Show Dialogue - No Plugin");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Show Dialogue - No Plugin");
 	}
 	
 	
@@ -269,7 +269,7 @@ public class CALVAVEX_Messages : MonoBehaviour
 	//	Shows a rate box if this hasn't been rated or the max rate attempts hasn't been made, or overidden by the choose to ignore
 	protected virtual bool L_ShowRateGameMessage(string title, string body)
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Show Rate Game Message - No Plugin");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Show Rate Game Message - No Plugin");
 		return false;
 	}
 	
@@ -278,7 +278,7 @@ public class CALVAVEX_Messages : MonoBehaviour
 	//	Reset the rate game
 	protected virtual void L_ResetRateGame()
 	{
-		if (CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevel.INFO) Debug.Log("CALVAVEX IAP: Reset Rate Game Message - No Plugin");
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX IAP: Reset Rate Game Message - No Plugin");
 	}
 	//============================================================================
 }

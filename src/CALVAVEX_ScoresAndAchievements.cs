@@ -93,7 +93,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 		{
 			// Only reached if the component factory returned null; the callback still fires with
 			// false so callers waiting on it are not left hanging.
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.Advanced)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.All)
 				Debug.Log("CALVAVEX Achievements: Instantiation failed");
 			IsInitialised = false;
 			if(connectionResults != null)
@@ -125,7 +125,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 		// "logged out" in both paths.
 		if(!IsConnected())
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Achievements: Logout Error - Already loged out");
 			if(logoutCallback != null)
 				logoutCallback();
@@ -152,7 +152,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 	{
 		if(!IsConnected())
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Achievements: Show Achievements - No Connection");
 			// Retries with a forced login; on success C_ReconnectForAchievements calls this method
 			// again, this time connected.
@@ -172,7 +172,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 	{
 		if(!IsConnected())
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Achievements: Unlock Achievement - No Connection");
 			return;
 		}
@@ -183,7 +183,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 		{
 			if(achievements[achievement].isUnlocked)
 			{
-				if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+				if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 					Debug.Log("CALVAVEX Achievements: Unlock Achievement - Achievement already unlocked: " + achievement);
 			}
 			else
@@ -196,7 +196,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 		}
 		else
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.Normal)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings)
 				Debug.Log("CALVAVEX Achievements: Unlock Achievement Warning - No achievement defined: " + achievement);
 		}
 	}
@@ -208,7 +208,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 	{
 		if(!IsConnected())
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Achievements: Reveal Achievement - No Connection");
 			return;
 		}
@@ -217,7 +217,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 			Instance.L_RevealAchievement(achievements[achievement]);
 		else
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.Normal)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings)
 				Debug.Log("CALVAVEX Achievements: Reveal Achievement Warning - No achievement defined: " + achievement);
 		}
 	}
@@ -233,7 +233,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 			return achievements[achievement].isUnlocked;
 		else
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.Normal)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings)
 				Debug.Log("CALVAVEX Achievements: Is Achievement Unlocked Warning - No achievement defined: " + achievement);
 		}
 		return false;
@@ -249,7 +249,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 			return !achievements[achievement].isUnlocked && achievements[achievement].isHidden;
 		else
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.Normal)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings)
 				Debug.Log("CALVAVEX Achievements: Is Achievement Hidden Warning - No achievement defined: " + achievement);
 		}
 		return false;
@@ -264,7 +264,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 	{
 		if(!IsConnected())
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Leaderboards: Show All Leaderboards - No Connection");
 			// A single-leaderboard request that needs a reconnect ends up showing all leaderboards
 			// instead.
@@ -284,7 +284,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 	{
 		if(!IsConnected())
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Leaderboards: Show Leaderboard - No Connection");
 			Init(true, Instance.C_ReconnectForLeaderboards);
 			return;
@@ -294,7 +294,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 			Instance.L_ShowLeaderboard(leaderboard, scope);
 		else
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.Normal)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings)
 				Debug.Log("CALVAVEX Achievements: Show Leaderboard Warning - No Leaderboard defined: " + leaderboard);
 		}
 	}
@@ -309,7 +309,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 	{
 		if(!IsConnected())
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Leaderboards: Submit Score - No Connection");
 			return;
 		}
@@ -325,7 +325,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 		}
 		else
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.Normal)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings)
 				Debug.Log("CALVAVEX Achievements: Submit Score Warning - No Leaderboard defined: " + leaderboard);
 		}
 	}
@@ -340,7 +340,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 		if(IsConnected() && leaderboards.ContainsKey(leaderboard))
 			return leaderboards[leaderboard].score;
 		else
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.Normal)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings)
 				Debug.Log("CALVAVEX Leaderboard: Get Score - No leaderboard defined: " + leaderboard);
 		return -1;
 	}
@@ -350,7 +350,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 	#region Callbacks
 	protected void C_ConnectionSuccessful()
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Achievements: Connection Successful");
 		
 		if(onConnectionResult != null)
@@ -361,7 +361,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 	}
 	protected void C_ConnectionFailed(string error)
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.Advanced)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.All)
 			Debug.Log("CALVAVEX Achievements: Connection Failed - " + error);
 		
 		if(onConnectionResult != null)
@@ -375,7 +375,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 	/// </summary>
 	protected void C_LoggedOut()
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Achievements: Logged out");
 		
 		if(onLogoutResults != null)
@@ -407,14 +407,14 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 	/// <param name="forceLogin">Whether the login screen should forcefully appear to the player (or silently connect)</param>
 	protected virtual void L_Initialise(bool forceLogin)
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Achievements: Initialised - No Plugin");
 	}
 	protected virtual void L_SetUpCallbacks()
 	{}
 	protected virtual bool L_IsConnected()
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Achievements: Is Connected? - No Plugin");
 		// With no plugin the player is always reported as not connected, so every public call
 		// bails out early.
@@ -422,39 +422,39 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 	}
 	protected virtual void L_Logout()
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Achievements: Logout - No Plugin");
 	}
 	
 	protected virtual void L_ShowAchievements()
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Achievements: Show Achievements - No Plugin");
 	}
 	protected virtual void L_UnlockAchievement(AchievementData achievement)
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Achievements: Unlock Achievement - No Plugin");
 	}
 	protected virtual void L_RevealAchievement(AchievementData achievement)
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Achievements: Reveal Achievement - No Plugin");
 	}
 	
 	protected virtual void L_ShowAllLeaderboards()
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Leaderboards: Show All Leaderboards - No Plugin");
 	}
 	protected virtual void L_ShowLeaderboard(string leaderboard, LeaderboardScope scope)
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Leaderboards: Show Leaderboard - No Plugin");
 	}
 	protected virtual void L_SubmitScore(string leaderboard, long newScore)
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Leaderboards: Submit Score - No Plugin");
 	}
 	#endregion

@@ -8,14 +8,14 @@ public class CALVAVEX_ScoresAndAchievements_Android : CALVAVEX_ScoresAndAchievem
 	#region Plugin functions
 	protected override void L_Initialise(bool forceLogin)
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Achievements: Initialisation - Polling Play services");
 
 		// A stored 0 means the player logged out or cancelled; a missing key defaults to 1, so
 		// first launch signs in silently.
 		if(!forceLogin && PlayerPrefs.GetInt("GPG_AutoSignin", 1) == 0)
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Achievements: Aborting authentication - Player doesn't want to be automatically logged in to GPGS (Player can still attempt to manually login)");
 			return;
 		}
@@ -97,7 +97,7 @@ public class CALVAVEX_ScoresAndAchievements_Android : CALVAVEX_ScoresAndAchievem
 	{
 		if(result.IsSuccess)
 		{			
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.Advanced)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.All)
 				Debug.Log("CALVAVEX Achievements: Authentication Success - Loaded achievements and leaderboards");
 			
 			// A successful sign-in re-enables silent sign-in for later launches.
@@ -115,7 +115,7 @@ public class CALVAVEX_ScoresAndAchievements_Android : CALVAVEX_ScoresAndAchievem
 		}
 		else
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Achievements: GPG Login Failed - User cancelled.\nError: " + result.code);
 			
 			// Any failed result, not only a cancel, disables silent sign-in.
@@ -127,7 +127,7 @@ public class CALVAVEX_ScoresAndAchievements_Android : CALVAVEX_ScoresAndAchievem
 	
 	private void GameServicesLogout()
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Achievements: GPG signedout");
 		
 		PlayerPrefs.SetInt("GPG_AutoSignin", 0);
@@ -140,7 +140,7 @@ public class CALVAVEX_ScoresAndAchievements_Android : CALVAVEX_ScoresAndAchievem
 		if(result.IsFailed)
 		{
 			// only achievements failed to load - carry on with the leaderboards
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Achievements: Failed to load achievements. Error: " + result.Message + ".\nAttempting to load leaderboards");
 
 			// An achievements failure does not end login; leaderboards are still loaded and their
@@ -149,7 +149,7 @@ public class CALVAVEX_ScoresAndAchievements_Android : CALVAVEX_ScoresAndAchievem
 		}
 		else
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Achievements: GPG Achievements Loaded - " + GooglePlayManager.Instance.Achievements.Count + " achievements found");
 			
 			for(int a = 0 ; a < GooglePlayManager.Instance.Achievements.Count ; a ++)
@@ -176,7 +176,7 @@ public class CALVAVEX_ScoresAndAchievements_Android : CALVAVEX_ScoresAndAchievem
 							GooglePlayManager.Instance.Achievements[a].State == GPAchievementState.STATE_HIDDEN,
 							GooglePlayManager.Instance.Achievements[a].Type == GPAchievementType.TYPE_INCREMENTAL));
 					
-					if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+					if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 						Debug.Log("CALVAVEX Achievements: GPG Login - Achievement Initialised " + GooglePlayManager.Instance.Achievements[a].Name + 
 							", unlocked? " + (GooglePlayManager.Instance.Achievements[a].State == GPAchievementState.STATE_UNLOCKED));
 				}
@@ -194,7 +194,7 @@ public class CALVAVEX_ScoresAndAchievements_Android : CALVAVEX_ScoresAndAchievem
 	{
 		if(result.IsFailed)
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Achievements: Failed to load Leaderboards. Error: " + result.Message);
 			
 			// A leaderboard failure fails the whole connection callback even though the player is
@@ -203,7 +203,7 @@ public class CALVAVEX_ScoresAndAchievements_Android : CALVAVEX_ScoresAndAchievem
 		}
 		else
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Achievements: GPG Leaderboards Loaded - " + GooglePlayManager.Instance.LeaderBoards.Count + " leaderboards found");
 			
 			for(int a = 0 ; a < GooglePlayManager.Instance.LeaderBoards.Count ; a ++)
@@ -217,7 +217,7 @@ public class CALVAVEX_ScoresAndAchievements_Android : CALVAVEX_ScoresAndAchievem
 							GooglePlayManager.Instance.LeaderBoards[a].Id,
 							true));
 					
-					if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+					if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 						Debug.Log("CALVAVEX Achievements: GPG Login - Leaderboards Initialised " + GooglePlayManager.Instance.LeaderBoards[a].Name);
 				}
 				
@@ -228,12 +228,12 @@ public class CALVAVEX_ScoresAndAchievements_Android : CALVAVEX_ScoresAndAchievem
 				}
 				else
 				{
-					if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.Advanced)
+					if(CALVAVEXWrappersCore.LogLevel >= LogLevel.All)
 						Debug.Log("CALVAVEX Achievements: GPG Leaderboards - Failed to get data for " + GooglePlayManager.Instance.LeaderBoards[a].Id);
 				}
 			}
 		
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Achievements: GPG Data initialised sucessdfully");
 
 			C_ConnectionSuccessful();

@@ -30,7 +30,7 @@ public class CALVAVEX_Sharing : MonoBehaviour
 			// initialise the plugin
 			if(Instance == null)
 			{
-				if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.Advanced)
+				if(CALVAVEXWrappersCore.LogLevel >= LogLevel.All)
 					Debug.Log("CALVAVEX Sharing: Instantiation failed");
 			}
 			else
@@ -82,7 +82,7 @@ public class CALVAVEX_Sharing : MonoBehaviour
 		// wrapper.
 		if(image == null)
 		{
-			if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.Normal)
+			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.Warnings)
 				Debug.Log("CALVAVEX Social: Save Image - No image to save");
 			return;
 		}
@@ -95,17 +95,17 @@ public class CALVAVEX_Sharing : MonoBehaviour
 	{}
 	protected virtual void L_ShareSocial(string title, string body, Texture2D image)
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Social: Share Social - No Plugin");
 	}
 	protected virtual void L_ShareViaEmail(string recipient, string title, string body, Texture2D image)
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Social: Share email - No Plugin");
 	}
 	protected virtual void L_SaveToPhotoGallery(Texture2D image)
 	{
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Social: Save To Gallery - No Plugin");
 	}
 	#endregion

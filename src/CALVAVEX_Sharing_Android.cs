@@ -21,7 +21,7 @@ public class CALVAVEX_Sharing_Android : CALVAVEX_Sharing
 		// Every image is saved under the same fixed name.
 		AndroidCamera.instance.SaveImageToGallery(image, "Screenshot");
 
-		if(CALVAVEXWrappersCore.LogLevel >= CALVAVEXLogLevels.General)
+		if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 			Debug.Log("CALVAVEX Social: Save Image - Image saved to gallery");
 	}
 }

@@ -263,7 +263,7 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
             {
                 // A distance condition of zero means unlocked from the start, with no unlock
                 // alert.
-                if (MonoSingleton<CustomisationManager>.Instance.characters[i].unlockCondition == CustomisableCondition.DISTANCE && MonoSingleton<CustomisationManager>.Instance.characters[i].distance == 0)
+                if (MonoSingleton<CustomisationManager>.Instance.characters[i].unlockCondition == UnlockCondition.Distance && MonoSingleton<CustomisationManager>.Instance.characters[i].distance == 0)
                 {
                     SetLockState((Characters)i, LockState.Unlocked);
                 }
@@ -285,7 +285,7 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
         {
             if (MonoSingleton<CustomisationManager>.Instance.trails[i].lockState == LockState.Locked)
             {
-                if (MonoSingleton<CustomisationManager>.Instance.trails[i].unlockCondition == CustomisableCondition.DISTANCE && MonoSingleton<CustomisationManager>.Instance.trails[i].distance == 0)
+                if (MonoSingleton<CustomisationManager>.Instance.trails[i].unlockCondition == UnlockCondition.Distance && MonoSingleton<CustomisationManager>.Instance.trails[i].distance == 0)
                 {
                     SetLockState((TrailType)i, LockState.Unlocked);
                 }
@@ -305,7 +305,7 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
         {
             if (MonoSingleton<CustomisationManager>.Instance.themes[i].lockState == LockState.Locked)
             {
-                if (MonoSingleton<CustomisationManager>.Instance.themes[i].unlockCondition == CustomisableCondition.DISTANCE && MonoSingleton<CustomisationManager>.Instance.themes[i].distance == 0)
+                if (MonoSingleton<CustomisationManager>.Instance.themes[i].unlockCondition == UnlockCondition.Distance && MonoSingleton<CustomisationManager>.Instance.themes[i].distance == 0)
                 {
                     SetLockState((Themes)i, LockState.Unlocked);
                 }

@@ -118,14 +118,14 @@ public class GrappleMoon : BaseMoon
 			Characters character = Settings.PlayerCharacter;
 			if (character == Characters.Random)
 			{
-				character = (Characters)UnityEngine.Random.Range(0, (int)Characters.AmountNotRandom);
+				character = (Characters)UnityEngine.Random.Range(0, (int)Characters.MAX);
 				// Steps down from a locked random pick until an unlocked character or Normal is
 				// reached.
 				while (character > Characters.Normal && CustomisationManager.GetLockState(character) == LockState.Locked)
 					character = character - 1;
 			}
 
-			if ((int)character < 0 || (int)character >= (int)Characters.AmountNotRandom)
+			if ((int)character < 0 || (int)character >= (int)Characters.MAX)
 				character = Characters.Normal;
 
 			if (renderer.sprite == null || currentCharacter != character)
@@ -135,7 +135,7 @@ public class GrappleMoon : BaseMoon
 		{
 			if (renderer.sprite == null || currentCharacter != Settings.MultiplayerCharacters[playerID])
 			{
-				if ((int)Settings.MultiplayerCharacters[playerID] < 0 || (int)Settings.MultiplayerCharacters[playerID] >= (int)Characters.AmountNotRandom)
+				if ((int)Settings.MultiplayerCharacters[playerID] < 0 || (int)Settings.MultiplayerCharacters[playerID] >= (int)Characters.MAX)
 					Settings.MultiplayerCharacters[playerID] = Characters.Normal;
 
 				SetCharacterSprite(Settings.MultiplayerCharacters[playerID]);
@@ -156,13 +156,13 @@ public class GrappleMoon : BaseMoon
 			TrailType trail = Settings.PlayerTrail;
 			if (trail == TrailType.Random)
 			{
-				trail = (TrailType)UnityEngine.Random.Range(0, (int)TrailType.AmountNotRandom);
+				trail = (TrailType)UnityEngine.Random.Range(0, (int)TrailType.MAX);
 				// Same fallback for trails, ending at ThreeLine at worst.
 				while (trail > TrailType.ThreeLine && CustomisationManager.GetLockState(trail) == LockState.Locked)
 					trail = trail - 1;
 			}
 
-			if ((int)trail < 0 || (int)trail >= (int)TrailType.AmountNotRandom)
+			if ((int)trail < 0 || (int)trail >= (int)TrailType.MAX)
 				trail = TrailType.ThreeLine;
 
 			if (this.trail == null || currentType != trail)

@@ -176,7 +176,7 @@ public class LevelManager : MonoSingleton<LevelManager>
 
 		if (runAtLeastOnce)
 		{
-			if(Settings.GameMode == GameMode.Single)
+			if(Settings.GameMode == GameMode.SinglePlayer)
 				UIStateManager.SwitchScreen(UIMenus.EndLevelScreen);
 			else
 				UIStateManager.SwitchScreen(UIMenus.EndMultiplayerScreen);
@@ -286,7 +286,7 @@ public class LevelManager : MonoSingleton<LevelManager>
 		loseFocusPause = 0.0f;
 
 		// A solo game waits 1 second before rewinding and a multiplayer game waits 3 seconds.
-		GameOver(Settings.GameMode == GameMode.Single ? 1.0f : 3.0f);
+		GameOver(Settings.GameMode == GameMode.SinglePlayer ? 1.0f : 3.0f);
 	}
 
 	public static void ResetLevel()
@@ -295,7 +295,7 @@ public class LevelManager : MonoSingleton<LevelManager>
 
 		// Solo runs take the screenshot before the tracks are cleared. Multiplayer scores are
 		// stored first, with -1 for disconnected slots.
-		if(Settings.GameMode == GameMode.Single)
+		if(Settings.GameMode == GameMode.SinglePlayer)
 			MonoSingleton<LevelManager>.Instance.CaptureBestEvent();
 		else
 		{
@@ -664,7 +664,7 @@ public class LevelManager : MonoSingleton<LevelManager>
 				// and moves by at most 0.5 per frame.
 				tracks[allOnOneTrackIndex].vertCamera.SetOrthoSize(Mathf.MoveTowards(tracks[allOnOneTrackIndex].vertCamera.camera.orthographicSize, Mathf.Clamp(allOnOneDiff * 3, Track.multiplayerCameraSize, gameTimeLimit), 0.5f));
 				
-				tracks[allOnOneTrackIndex].vertCamera.SetHeight(allOnOneTop - Mathf.Min(allOnOneDiff, tracks[allOnOneTrackIndex].vertCamera.camera.orthographicSize * 0.5f));
+				tracks[allOnOneTrackIndex].vertCamera.SetHeight(allOnOneTop - Mathf.Min(allOnOneDiff, tracks[allOnOneTrackIndex].vertCamera.camera.orthographicSize * 0.5f), 0f);
 				
 				// For the first second no moon can fall off the shared screen. After that,
 				// anything below the camera's bottom edge dies.
@@ -802,7 +802,7 @@ public class LevelManager : MonoSingleton<LevelManager>
 				tracks[i].Pause(true);
 				tracks[i].SetBestDistance();
 				
-				if (Settings.GameMode == GameMode.Single)
+				if (Settings.GameMode == GameMode.SinglePlayer)
 				{
 					SinglePlayerStatsManager.RecordScores(tracks[i].scoreManager.Distance);
 				}

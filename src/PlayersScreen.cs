@@ -388,7 +388,7 @@ public class PlayersScreen : MenuBase
         Settings.MultiplayerCharacters[playerID]++;
         // Skips locked characters and wraps at 32 to Characters.Normal; this only ends if at least
         // one character is unlocked.
-        while (CustomisationManager.GetLockState((Characters)Settings.MultiplayerCharacters[playerID]) == CustomiseLockState.Locked)
+        while (CustomisationManager.GetLockState((Characters)Settings.MultiplayerCharacters[playerID]) == LockState.Locked)
         {
             Settings.MultiplayerCharacters[playerID]++;
 

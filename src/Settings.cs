@@ -65,7 +65,7 @@ public static class Settings
 		AudioOn = UnityEngine.PlayerPrefs.GetInt("settings_audio", 0) == 1;
 		ShortTrailMode = UnityEngine.PlayerPrefs.GetInt("settings_shortTrail", 0) == 1;
 		hasSeenTutorialDialog = UnityEngine.PlayerPrefs.GetInt("settings_hasSeenTutorialDialog", 0) == 1;
-		Premium = Unity.Lang.Utils.GetInt("purchases_premium", 0) == 1;
+		Premium = UnityEngine.PlayerPrefs.GetInt("purchases_premium", 0) == 1;
 		RateCount = UnityEngine.PlayerPrefs.GetInt("purchases_rate_count", 0);
 		HumbleBundle = UnityEngine.PlayerPrefs.GetInt("humble_edition", 0) == 1;
 		PlayerTrail = (TrailType) UnityEngine.PlayerPrefs.GetInt("settings_trail", 0);

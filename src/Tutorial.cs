@@ -198,13 +198,3 @@ public class Tutorial : MonoBehaviour
         textBack.enabled = show;
 	}
 }
-
-enum TutorialState
-{
-	DoNothing,
-	Begin,
-	InitialMessage,
-	PostFirstHook,
-	PostSecondHook,
-	TutorialFinished
-}

@@ -7,5 +7,7 @@ public enum TutorialState {
 	DoNothing,					//Tutorial is not acive right now
 	Begin,
 	InitialMessage,				//First message
+	PostFirstHook,
+	PostSecondHook,
 	TutorialFinished,
 }

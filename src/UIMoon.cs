@@ -33,7 +33,7 @@ public class UIMoon : MonoSingleton<UIMoon> {
 	/// </summary>
 	void CheckTrailType()
 	{
-		if(Settings.GameMode == GameMode.Endless)
+		if(Settings.GameMode == GameMode.SinglePlayer)
         {
             TrailType trailType = Settings.PlayerTrail;
             if(trailType == TrailType.Random)
