@@ -97,7 +97,7 @@ public class AchievementManager
 
     public static void UnlockAchievement(Achievements achievement)
     {
-        // Outside Casual mode this does nothing, so other modes never unlock achievements through
+        // Outside single-player mode this does nothing, so other modes never unlock achievements through
         // here.
         if (Settings.GameMode == GameMode.SinglePlayer)
             SetAchievementValue(achievement, int.MaxValue, true);

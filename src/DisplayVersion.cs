@@ -10,8 +10,6 @@ public class DisplayVersion : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        Destroy(gameObject);
-
         label = GetComponent<UILabel>();
         label.text = "v2.1";
 

@@ -152,9 +152,9 @@ public class PlayerInput
 	static bool tempPressed;
 	public void CheckInput()
 	{
-		// Relies on every GameButtons value below AllAny being present in the dictionary; a
-		// missing one throws KeyNotFoundException.
-		for (int i = 0; i < (int)GameButtons.AllAny; i++)
+		// Relies on every GameButtons value below MAX being present in the dictionary; a missing
+		// one throws KeyNotFoundException.
+		for (int i = 0; i < (int)GameButtons.MAX; i++)
 		{
 			temp = buttons[(GameButtons)i];
 
@@ -216,7 +216,7 @@ public class PlayerInput
 		// AllAny applies the state to every real button.
 		if (button == GameButtons.AllAny)
 		{
-			for (int i = 0; i < (int)GameButtons.AllAny; i++)
+			for (int i = 0; i < (int)GameButtons.MAX; i++)
 				SetState((GameButtons)i, state);
 		}
 		else
@@ -236,7 +236,7 @@ public class PlayerInput
 	{
 		if (button == GameButtons.AllAny)
 		{
-			for (int i = 0; i < (int)GameButtons.AllAny; i++)
+			for (int i = 0; i < (int)GameButtons.MAX; i++)
 			{
 				if (IsDown((GameButtons)i))
 					return true;
@@ -252,7 +252,7 @@ public class PlayerInput
 	{
 		if (button == GameButtons.AllAny)
 		{
-			for (int i = 0; i < (int)GameButtons.AllAny; i++)
+			for (int i = 0; i < (int)GameButtons.MAX; i++)
 			{
 				if (IsUp((GameButtons)i))
 					return true;
@@ -269,7 +269,7 @@ public class PlayerInput
 	{
 		if (button == GameButtons.AllAny)
 		{
-			for (int i = 0; i < (int)GameButtons.AllAny; i++)
+			for (int i = 0; i < (int)GameButtons.MAX; i++)
 			{
 				if (IsInState((GameButtons)i, state))
 					return true;
@@ -285,7 +285,7 @@ public class PlayerInput
 	{
 		if (button == GameButtons.AllAny)
 		{
-			for (int i = 0; i < (int)GameButtons.AllAny; i++)
+			for (int i = 0; i < (int)GameButtons.MAX; i++)
 			{
 				ClearDoubleTap((GameButtons)i);
 			}

@@ -29,7 +29,7 @@ public class UIMoon : MonoSingleton<UIMoon> {
 	}
 
 	/// <summary>
-	/// In Endless mode the player's trail is used; other modes always use ThreeLine.
+	/// In single-player mode the player's trail is used; other modes always use ThreeLine.
 	/// </summary>
 	void CheckTrailType()
 	{
