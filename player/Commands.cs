@@ -123,6 +123,13 @@ public class Commands
 		return button.name;
 	}
 
+	// A widget inside a customise button is named with its item.
+	static string Name(Component c)
+	{
+		CustomiseButtonObject item = c.GetComponentInParent<CustomiseButtonObject>();
+		return item != null ? ButtonName(item.GetComponent<UIButton>()) + "." + c.name : c.name;
+	}
+
 	static bool Visible(Component c)
 	{
 		if (!c.gameObject.activeInHierarchy)
@@ -144,7 +151,10 @@ public class Commands
 		output.WriteLine("menu: " + UIStateManager.CurrentMenuName + (UIStateManager.Transitioning ? " (opening)" : ""));
 		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)).Cast<UILabel>())
 			if (!string.IsNullOrEmpty(label.text) && Visible(label))
-				output.WriteLine("label " + label.name + ": " + label.text.Replace("\n", " / "));
+				output.WriteLine("label " + Name(label) + ": " + label.text.Replace("\n", " / "));
+		foreach (UISprite sprite in UnityEngine.Object.FindObjectsOfType(typeof(UISprite)).Cast<UISprite>())
+			if (!string.IsNullOrEmpty(sprite.spriteName) && Visible(sprite))
+				output.WriteLine("sprite " + Name(sprite) + ": " + sprite.spriteName);
 		foreach (UIButton button in VisibleButtons())
 			output.WriteLine("button: " + ButtonName(button));
 		if (CALVAVEX_CrossPromotion.IsBannerOpen)

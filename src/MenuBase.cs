@@ -50,7 +50,10 @@ public class MenuBase : MonoBehaviour {
 	}
 
 	public virtual void Update() {
-
+		// Keyboard and pad navigation runs on an open menu while one of its buttons can be selected.
+		if (navigableByKeyboard && State == ScreenState.Open && navigableButtons != null && navigableButtons.Exists(b => b.isActiveAndEnabled)) {
+			ProcessInput();
+		}
 	}
 
 	/// <summary>
@@ -263,6 +266,7 @@ public class MenuBase : MonoBehaviour {
 		panel.alpha = 1;
 		panel.enabled = true;
 		SetActive(true);
+		ResetNavigableButtons();
 		State = ScreenState.Open;
 	}
 
