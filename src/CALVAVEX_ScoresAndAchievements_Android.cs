@@ -236,7 +236,11 @@ public class CALVAVEX_ScoresAndAchievements_Android : CALVAVEX_ScoresAndAchievem
 			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Achievements: GPG Data initialised sucessdfully");
 
-			C_ConnectionSuccessful();
+			// load achievement data if not already loaded
+			if(!GooglePlayManager.IsAchievementsDataLoaded)
+				GooglePlayManager.Instance.LoadAchievements();
+			else
+				C_ConnectionSuccessful();
 		}
 	}
 	#endregion
