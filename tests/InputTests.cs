@@ -3,28 +3,18 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One InputManager for the whole class: MonoSingleton keeps its instance in a static.
-public class InputScene
-{
-	public InputScene()
-	{
-		PlayerPrefs.FilePath = null;
-		if (Object.FindObjectOfType(typeof(InputManager)) != null) return;
-		EngineLoop.BeginScene();
-		new GameObject("Input", typeof(InputManager));
-		EngineLoop.EndScene();
-	}
-}
-
-public class InputTests : IClassFixture<InputScene>
+// The scene's InputManager, on the Settings menu, where a press of Space starts nothing.
+public class InputTests : IClassFixture<GameScene>
 {
 	static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.Frame(); }
 
 	static InputState Confirm(int player = 0) { return InputManager.GetInputState(player, GameButtons.Confirm); }
 
 	// Every key up and more than the 0.5 s double-tap window since any press.
-	public InputTests()
+	public InputTests(GameScene scene)
 	{
+		if (UIStateManager.CurrentMenu != UIMenus.Settings)
+			scene.Run("click OpenSettings; wait 2");
 		foreach (KeyCode k in new[] { KeyCode.Space, KeyCode.M, KeyCode.Joystick2Button0 }) Input.SetKey(k, false);
 		Frames(40);
 	}
