@@ -10,6 +10,7 @@ public class Commands
 {
 	readonly TextWriter output;
 	string shownMenu;
+	bool focused = true;
 
 	public Commands(TextWriter output)
 	{
@@ -43,7 +44,14 @@ public class Commands
 			switch (words[0])
 			{
 				case "wait":
-					int frames = Mathf.RoundToInt(float.Parse(words[1], CultureInfo.InvariantCulture) / EngineLoop.FrameTime);
+					float seconds = float.Parse(words[1], CultureInfo.InvariantCulture);
+					// Out of focus the game is in the background: the world's clock runs on, the game's frames don't.
+					if (!focused)
+					{
+						System.Threading.Thread.Sleep(TimeSpan.FromSeconds(seconds));
+						break;
+					}
+					int frames = Mathf.RoundToInt(seconds / EngineLoop.FrameTime);
 					for (int i = 0; i < frames && !EngineLoop.HasQuit; i++)
 						Frame();
 					break;
@@ -61,7 +69,8 @@ public class Commands
 					Input.SetJoystickName(int.Parse(words[1]) - 1, words[2] == "on" ? "Pad " + words[1] : null);
 					break;
 				case "focus":
-					EngineLoop.SetFocus(words[1] == "on");
+					focused = words[1] == "on";
+					EngineLoop.SetFocus(focused);
 					break;
 				case "answer":
 					if (!AndroidDialogStandIn.Answer((AndroidDialogResult)Enum.Parse(typeof(AndroidDialogResult), words[1], true)))
