@@ -7,15 +7,12 @@ using UnityEngine;
 public class PauseDialog : MonoBehaviour
 {
 	/// <summary>
-	/// The dialog's panel with its buttons, hidden until a pause.
+	/// The dialog's panel with its buttons, held hidden by the scene until a pause. (Not hidden on Awake:
+	/// under a menu that has not been open yet, Awake comes at its first opening and would hide a dialog
+	/// that an Escape in the run's first moments has just shown, leaving the run paused with no buttons.)
 	/// </summary>
 	[SerializeField]
 	private GameObject dialog = null;
-
-	void Awake()
-	{
-		dialog.SetActive(false);
-	}
 
 	public void ShowDialog()
 	{
