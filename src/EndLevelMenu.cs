@@ -63,6 +63,7 @@ public class EndLevelMenu : MenuBase
     public void HideSpinner(bool interstitialSuccess)
     {
         Debug.Log("Ads.OnClose Delegate Called");
+        AdShown = interstitialSuccess;
         SetInput(true);
         content.SetActive(true);
         contentDisplayed = true;
@@ -104,14 +105,20 @@ public class EndLevelMenu : MenuBase
         distance = Mathf.Floor(SinglePlayerStatsManager.Distance * 0.1f);
         float total = Mathf.Floor(SinglePlayerStatsManager.TotalDistance * 0.1f);
 
-        CALVAVEX_Ads.ShowInterstitial(
-            true,
-            distance,
-            HideSpinner,
-            null
-        );
-        // Input stays off until the ad close callback HideSpinner turns it back on.
-        SetInput(false);
+        // An interstitial shows while the counter is a multiple of InterstitialInterval (the first
+        // end screen, then once InterstitialInterval more runs have counted), unless ads are off
+        // or removed.
+        if (Settings.ShowAds && interstitialCounter % InterstitialInterval == 0)
+        {
+            CALVAVEX_Ads.ShowInterstitial(
+                true,
+                distance,
+                HideSpinner,
+                null
+            );
+            // Input stays off until the ad close callback HideSpinner turns it back on.
+            SetInput(false);
+        }
         // Only runs of 15 or more displayed units count toward the interstitial counter.
         if (distance >= 15)
             interstitialCounter++;
