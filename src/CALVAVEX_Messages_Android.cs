@@ -28,7 +28,7 @@ public class CALVAVEX_Messages_Android : CALVAVEX_Messages
 		AndroidMessage popup = AndroidMessage.Create(title, body, closeButton);
 		
 		//Callback when it's closed
-		popup.ActionComplete +=  AndroidMessageClosed;
+		popup.ActionComplete += result => C_MessageClosed();
 	}
 	
 	

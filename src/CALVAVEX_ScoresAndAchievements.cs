@@ -82,11 +82,12 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 		// setup connection variables
 		Instance.onConnectionResult = connectionResults;
 		
-		// create dictionaries
-		achievements = new Dictionary<string, AchievementData>();
-		// Both dictionaries are rebuilt on every call, so any cached unlock state or scores are
-		// dropped until the plugin's load callbacks fill them again.
-		leaderboards = new Dictionary<string, LeaderboardData>();
+		// create dictionaries, once: a later sign-in (Login after Logout) finds the plugin's data
+		// already loaded and does not fill them again
+		if(achievements == null)
+			achievements = new Dictionary<string, AchievementData>();
+		if(leaderboards == null)
+			leaderboards = new Dictionary<string, LeaderboardData>();
 		
 		// initialise the plugin
 		if(Instance == null)
