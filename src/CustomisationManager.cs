@@ -338,8 +338,8 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
     }
     public static void CheckOverrides()
     {
-        // overrideThemeOnce is not cleared here, so each call reapplies the theme.
-        if (overrideThemeOnce) SetTheme(chosenOverrideTheme);
+        // Applied once: cleared here, so a later scene load keeps the player's own theme.
+        if (overrideThemeOnce) { overrideThemeOnce = false; SetTheme(chosenOverrideTheme); }
     }
     #endregion
     #region Unlock Notifications
