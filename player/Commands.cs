@@ -10,6 +10,7 @@ public class Commands
 {
 	readonly TextWriter output;
 	string shownMenu;
+	UIStateManager stateManager;
 	bool focused = true;
 
 	public Commands(TextWriter output)
@@ -23,6 +24,16 @@ public class Commands
 		EngineLoop.Frame();
 		if (EngineLoop.HasQuit || UIStateManager.Instance == null)
 			return;
+		// A scene built at the end of this frame (Application.LoadLevel) shows its first menu after its Start.
+		if (UIStateManager.Instance != stateManager)
+		{
+			stateManager = UIStateManager.Instance;
+			if (shownMenu != null)
+			{
+				shownMenu = null;
+				return;
+			}
+		}
 		string menu = UIStateManager.CurrentMenuName;
 		if (menu != shownMenu)
 		{
@@ -164,6 +175,9 @@ public class Commands
 		foreach (UISprite sprite in UnityEngine.Object.FindObjectsOfType(typeof(UISprite)).Cast<UISprite>())
 			if (!string.IsNullOrEmpty(sprite.spriteName) && Visible(sprite))
 				output.WriteLine("sprite " + Name(sprite) + ": " + sprite.spriteName);
+		foreach (UITexture texture in UnityEngine.Object.FindObjectsOfType(typeof(UITexture)).Cast<UITexture>())
+			if (texture.mainTexture != null && Visible(texture))
+				output.WriteLine("texture " + Name(texture) + ": " + texture.mainTexture.name);
 		foreach (UIButton button in VisibleButtons())
 			output.WriteLine("button: " + ButtonName(button));
 		if (CALVAVEX_CrossPromotion.IsBannerOpen)
@@ -177,7 +191,8 @@ public class Commands
 				continue;
 			GrappleMoon moon = track.moon;
 			string state = moon.Dead ? "dead" : moon.Dying ? "dying" : moon.LockedInOrbit ? "orbiting" : moon.Paused ? "paused" : "flying";
-			output.WriteLine("track " + (i + 1) + ": moon height " + moon.transform.localPosition.y.ToString("0.0", CultureInfo.InvariantCulture) + ", " + state);
+			string look = (moon.renderer.sprite != null ? moon.renderer.sprite.name : "no sprite") + ", " + (moon.trail != null ? ((Component)moon.trail).name.Replace("(Clone)", "") : "no trail");
+			output.WriteLine("track " + (i + 1) + ": moon height " + moon.transform.localPosition.y.ToString("0.0", CultureInfo.InvariantCulture) + ", " + state + ", " + look);
 		}
 	}
 }

@@ -21,7 +21,8 @@ public class GameScene : IDisposable
 		string prefs = Path.Combine(Path.GetTempPath(), "game-scene-" + Guid.NewGuid().ToString("N") + ".txt");
 		EngineLoop.LoadLevelHandler = level =>
 		{
-			PlayerPrefs.FilePath = prefs;
+			if (PlayerPrefs.FilePath != prefs)
+				PlayerPrefs.FilePath = prefs;
 			Scene.Build();
 		};
 		if (!built)

@@ -4,8 +4,15 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // The scene's InputManager, on the Settings menu, where a press of Space starts nothing.
-public class InputTests : IClassFixture<GameScene>
+public class InputTests : IClassFixture<GameScene>, System.IDisposable
 {
+	static readonly KeyCode[] keys = { KeyCode.Space, KeyCode.M, KeyCode.Joystick2Button0 };
+
+	public void Dispose()
+	{
+		foreach (KeyCode k in keys) Input.SetKey(k, false);
+	}
+
 	static void Frames(int n) { for (int i = 0; i < n; i++) EngineLoop.Frame(); }
 
 	static InputState Confirm(int player = 0) { return InputManager.GetInputState(player, GameButtons.Confirm); }
@@ -15,7 +22,7 @@ public class InputTests : IClassFixture<GameScene>
 	{
 		if (UIStateManager.CurrentMenu != UIMenus.Settings)
 			scene.Run("click OpenSettings; wait 2");
-		foreach (KeyCode k in new[] { KeyCode.Space, KeyCode.M, KeyCode.Joystick2Button0 }) Input.SetKey(k, false);
+		Dispose();
 		Frames(40);
 	}
 
