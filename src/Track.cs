@@ -334,7 +334,7 @@ public class Track : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Lays out bodies up to two views above the view's top, and recycles those more than a grapple's
+	/// Lays out bodies up to a view's height above the view's top, and recycles those more than a grapple's
 	/// reach below the lowest the view can still go (half a view under where it is).
 	/// </summary>
 	void UpdateBodies(float viewHeight)
