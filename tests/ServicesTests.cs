@@ -386,9 +386,9 @@ public class PremiumTests : IClassFixture<GameScene>
 			Application.LoadLevel(0);
 			o = scene.Run("wait 2; look");
 			Assert.Contains("Is Product Purchased - Product 'iap_remove_ads: Yes", o);
-			Assert.Contains("label Version: v2.1 / PREMIUM", o);
 			Assert.DoesNotContain("button: RemoveAds", o);
 			Assert.DoesNotMatch("AdMob banner \\d+ shown", o);
+			Assert.Contains("label Version: v2.1 / PREMIUM", scene.Run("click OpenSettings; wait 2; look"));
 		}
 		finally
 		{

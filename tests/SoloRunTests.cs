@@ -145,7 +145,7 @@ public class SoloRunTests
 			Assert.Contains("label totalDeaths: 100", ends[2]);
 			Assert.Equal(2, Regex.Matches(o, "Submitting score").Count);
 			Assert.Contains("screen: GameScreen", ends[2]);
-			Assert.Contains("label Version: v2.1", ends[3]);
+			Assert.Contains("button: StartSingleplayer", ends[3]);
 		}
 	}
 }

@@ -8,9 +8,9 @@ public class StartTests
 	{
 		using (PlayerRun player = new PlayerRun())
 		{
-			string output = player.Run("wait 3; look");
+			string output = player.Run("wait 3; look; click OpenSettings; wait 2; look");
 			Assert.Contains("screen: MainMenu", output);
-			Assert.Contains("label Version: v2.1", output);
+			Assert.Contains("label Version: v2.1\n", output);
 			Assert.Contains("button: StartSingleplayer", output);
 			Assert.Contains("AdMob banner 1 shown", output);
 			Assert.Contains("Google Play billing: connected", output);
