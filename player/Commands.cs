@@ -76,6 +76,9 @@ public class Commands
 				case "click":
 					Click(string.Join(" ", words.Skip(1)));
 					break;
+				case "axis":
+					Input.SetAxis(string.Join(" ", words.Skip(1).Take(words.Length - 2)), float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture));
+					break;
 				case "pad":
 					Input.SetJoystickName(int.Parse(words[1]) - 1, words[2] == "on" ? "Pad " + words[1] : null);
 					break;
@@ -84,7 +87,8 @@ public class Commands
 					EngineLoop.SetFocus(focused);
 					break;
 				case "answer":
-					if (!AndroidDialogStandIn.Answer((AndroidDialogResult)Enum.Parse(typeof(AndroidDialogResult), words[1], true)))
+					// A result that the open dialog does not take is told by the dialog itself.
+					if (!AndroidDialogStandIn.Answer((AndroidDialogResult)Enum.Parse(typeof(AndroidDialogResult), words[1], true)) && AndroidDialogStandIn.Current == null)
 						output.WriteLine("answer: no dialog is open");
 					break;
 				case "look":
@@ -182,6 +186,14 @@ public class Commands
 			output.WriteLine("button: " + ButtonName(button));
 		if (CALVAVEX_CrossPromotion.IsBannerOpen)
 			output.WriteLine("cross-promotion banner open");
+		AudioTrack music = AudioController.GetMusic();
+		if (music != null && music.IsPlaying)
+			output.WriteLine("music: " + music.audioID + ", " + (music.Source.volume > 0f ? "volume " + music.Source.volume.ToString("0.00", CultureInfo.InvariantCulture) : "muted"));
+		// The customise grid's container moves by the scroll.
+		if (UIStateManager.GetMenu(UIStateManager.CurrentMenu) is CustomiseMenu customise)
+			output.WriteLine("scroll: " + customise.transform.Find("container").localPosition.y.ToString("0", CultureInfo.InvariantCulture));
+		if (UIStateManager.CurrentMenu == UIMenus.DisplaySettings)
+			output.WriteLine("resolution: " + Screen.width + " x " + Screen.height + (Screen.fullScreen ? ", full screen" : ", windowed"));
 		if (!LevelManager.Playing)
 			return;
 		for (int i = 0; i < InputManager.SupportedPlayers; i++)
@@ -193,6 +205,18 @@ public class Commands
 			string state = moon.Dead ? "dead" : moon.Dying ? "dying" : moon.LockedInOrbit ? "orbiting" : moon.Paused ? "paused" : "flying";
 			string look = (moon.renderer.sprite != null ? moon.renderer.sprite.name : "no sprite") + ", " + (moon.trail != null ? ((Component)moon.trail).name.Replace("(Clone)", "") : "no trail");
 			output.WriteLine("track " + (i + 1) + ": moon height " + moon.transform.localPosition.y.ToString("0.0", CultureInfo.InvariantCulture) + ", " + state + ", " + look);
+			// The theme's art as this moon sees it: its home track's background and the bodies in that camera's view.
+			Track home = moon.transform.parent.GetComponent<Track>();
+			Camera view = home.vertCamera.camera;
+			IEnumerable<string> bodies = moon.celestialBodies.Where(b => b.gameObject.activeInHierarchy && Mathf.Abs(b.transform.position.y - view.transform.position.y) <= view.orthographicSize)
+				.Select(b => (b.renderer.sprite != null ? b.renderer.sprite.name : "no sprite") + " " + Hex(b.renderer.color));
+			Texture background = home.bg.currentMaterial != null ? home.bg.currentMaterial.mainTexture : null;
+			output.WriteLine("track " + (i + 1) + " art: background " + (background != null ? background.name : "none") + "; bodies " + string.Join(", ", bodies) + "; trail " + (moon.trail != null ? Hex(moon.trail.GetTrailColor()) : "none"));
 		}
+	}
+
+	static string Hex(Color c)
+	{
+		return "#" + Mathf.RoundToInt(c.r * 255f).ToString("X2") + Mathf.RoundToInt(c.g * 255f).ToString("X2") + Mathf.RoundToInt(c.b * 255f).ToString("X2");
 	}
 }

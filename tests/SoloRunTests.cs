@@ -16,7 +16,7 @@ public class SoloRunTests
 	// The HUD's distance in the last look that shows the moon dying.
 	static int HudAtDeath(string output)
 	{
-		MatchCollection m = Regex.Matches(output, @"label distanceLabel: (\d+)\n(?:(?:label|sprite|button)[^\n]*\n)*track 1: moon height [\d.]+, dying");
+		MatchCollection m = Regex.Matches(output, @"label distanceLabel: (\d+)\n(?:(?:label|sprite|button|music)[^\n]*\n)*track 1: moon height [\d.]+, dying");
 		Assert.NotEmpty(m);
 		return int.Parse(m[m.Count - 1].Groups[1].Value);
 	}
