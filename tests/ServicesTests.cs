@@ -67,7 +67,7 @@ public class ServicesTests : IClassFixture<GameScene>
 			// As an earlier start leaves the prefs once focus came back to it.
 			File.WriteAllText(player.Prefs, "int\tCrossPromoTimeFirst\t1\n");
 			string o = player.Run("wait 2; focus off; wait 31; focus on; wait 1; look; press Escape; wait 0.1; release Escape; wait 1; look");
-			int i = After(o, "Checking for cross promotions: https://ads.studio.example/banners/one_more_line.png", 0);
+			int i = After(o, "Checking for cross promotions: https://ads.studio.example/banners/banner.png", 0);
 			i = After(o, "AdMob banner 1 hidden", i);
 			i = After(o, "cross-promotion banner open", i);
 			i = After(o, "AdMob banner 1 shown", i);
@@ -111,7 +111,8 @@ public class ServicesTests : IClassFixture<GameScene>
 			i = After(o, "Analytics event: Social / PhotoSaved", i);
 			i = After(o, "Dialog \"Image Saved\" answered CLOSED", i);
 			i = After(o, "CALVAVEX Messages: Message Closed", i);
-			i = After(o, "Share \"Share your score...\": subject \"One More Line!\"", i);
+			Assert.Matches("Share \"Share your score...\": subject \"[^\"]+\", text \"I just scored \\d+ playing ", o);
+			i = After(o, "Share \"Share your score...\"", i);
 			After(o, "Analytics event: Social / Share", i);
 			Assert.Contains("answer: no dialog is open", o);
 			Assert.True(new FileInfo(Path.Combine(player.Folder, "Screenshot.png")).Length > 0);
