@@ -131,6 +131,9 @@ class Achievement
         // val is zero here, so this only fires when maxVal is zero or negative.
         if (val >= maxVal)
             Unlock();
+
+        // Progress saved in an earlier session carries on.
+        val = PlayerPrefs.GetInt("Achievement_" + ID, val);
     }
 
     public bool locked

@@ -19,8 +19,6 @@ public class CALVAVEX_Analytics : MonoBehaviour
 		// Connection state is reset and the callback stored before L_Initialise, because a
 		// subclass may report the result synchronously from inside it.
 		IsConnected = false;
-		// Each Init replaces any earlier callback.
-		Instance.onConnectionResult = connectionResults;
 
 		if (Instance == null) {
 			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX Analytics: Instantiation failed");
@@ -28,6 +26,8 @@ public class CALVAVEX_Analytics : MonoBehaviour
 			IsInitialised = false;
 		}
 		else {
+			// Each Init replaces any earlier callback.
+			Instance.onConnectionResult = connectionResults;
 			Instance.L_Initialise(ID);
 			IsInitialised = true;
 		}

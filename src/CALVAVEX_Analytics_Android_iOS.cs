@@ -6,12 +6,15 @@ public class CALVAVEX_Analytics_Android_iOS : CALVAVEX_Analytics
 
 	protected override void L_Initialise(string ID)
 	{
-		// Looks up an existing GoogleAnalyticsV4 object in the scene. A connection is reported
-		// even if none is found.
+		// Looks up an existing GoogleAnalyticsV4 object in the scene. Without one the connection
+		// fails, so events are dropped.
 		if (gAnalytics == null) {
 			gAnalytics = FindObjectOfType<GoogleAnalyticsV4>();
 		}
-		C_ConnectionSuccessful();
+		if (gAnalytics == null)
+			C_ConnectionFailed("No GoogleAnalyticsV4 object in the scene");
+		else
+			C_ConnectionSuccessful();
 	}
 
 	protected override void L_LogEvent(string category, string action, string label = null, long? value = null)

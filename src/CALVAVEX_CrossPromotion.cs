@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Full-screen cross-promotion panel loaded from the CrossPromotionPanel resource. While open it
@@ -58,25 +59,24 @@ public class CALVAVEX_CrossPromotion : MonoBehaviour
 
 	/// <summary>
 	/// timeRemaining actually holds the hours elapsed since the last view, not the hours left. It
-	/// returns true when no view has ever been stored.
+	/// returns true when no readable view time has been stored.
 	/// </summary>
 	static bool IsPastCooldown(out float timeRemaining)
 	{
 		string dateString = PlayerPrefs.GetString("CrossPromoTime", string.Empty);
-		if (dateString == string.Empty) {
+		// Parses the culture-independent text that StoreWasViewed writes.
+		DateTime prevTime;
+		if (dateString == string.Empty || !DateTime.TryParse(dateString, CultureInfo.InvariantCulture, DateTimeStyles.None, out prevTime)) {
 			timeRemaining = hoursBetweenCrossPromoBanners;
 			return true;
 		}
-		// Parses the same culture-dependent text that StoreWasViewed writes. A changed device
-		// culture can make this string unreadable.
-		DateTime prevTime = DateTime.Parse(dateString);
 		timeRemaining = (float)(DateTime.UtcNow - prevTime).TotalHours;
 		return timeRemaining > hoursBetweenCrossPromoBanners;
 	}
 
 	static void StoreWasViewed()
 	{
-		PlayerPrefs.SetString("CrossPromoTime", DateTime.UtcNow.ToString());
+		PlayerPrefs.SetString("CrossPromoTime", DateTime.UtcNow.ToString(CultureInfo.InvariantCulture));
 	}
 
 	void Update()
@@ -193,8 +193,8 @@ public class CALVAVEX_CrossPromotion : MonoBehaviour
 		}
 		if (!IsPastCooldown(out tempCooldownRemaining)) {
 			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Cross Promotion: Aborted early - Cooldown remaining: " + tempCooldownRemaining);
-			// Closing here also rewrites the stored view time, which restarts the cooldown.
-			Instance.CloseBanner();
+			// Only a banner that is open is closed; the stored view time stays, so the cooldown runs on.
+			Abort();
 			return;
 		}
 
@@ -218,17 +218,18 @@ public class CALVAVEX_CrossPromotion : MonoBehaviour
 		yield return imageWWW;
 		if (!string.IsNullOrEmpty(imageWWW.error)) {
 			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX Cross Promotion: Closed - Could not get cross promo image\n" + bannerURL + "\nError: " + imageWWW.error);
-			// A failed load still goes through CloseBanner, so the cooldown restarts as if the
-			// banner had been seen.
-			CloseBanner();
+			// A failed load still records the view time, so the cooldown restarts as if the
+			// banner had been seen; the banner never opened, so nothing is closed.
+			StoreWasViewed();
 			yield break;
 		}
-		if (imageWWW.texture == null) {
-			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX Cross Promotion: Closed - Cross promo image corrupted or misssing\n" + bannerURL);
-			CloseBanner();
-			yield break;
-		}
+		// Each read of texture makes a new texture, so it is read once.
 		bannerTexture = imageWWW.texture;
+		if (bannerTexture == null) {
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation) Debug.Log("CALVAVEX Cross Promotion: Closed - Cross promo image corrupted or misssing\n" + bannerURL);
+			StoreWasViewed();
+			yield break;
+		}
 		bannerTexture.wrapMode = TextureWrapMode.Clamp;
 		displayMaterial.mainTexture = bannerTexture;
 		// Scale image
@@ -286,9 +287,11 @@ public class CALVAVEX_CrossPromotion : MonoBehaviour
 
 	public static void Abort()
 	{
-		if (Instance == null || !IsBannerOpen)  return;
-		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Cross Promotion: Cross promotion aborted");
+		if (Instance == null) return;
+		// A banner still loading is stopped before it opens.
 		Instance.StopAllCoroutines();
+		if (!IsBannerOpen)  return;
+		if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Cross Promotion: Cross promotion aborted");
 		Instance.CloseBanner();
 	}
 

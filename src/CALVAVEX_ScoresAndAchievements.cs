@@ -114,8 +114,8 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 	/// </summary>
 	public static bool IsConnected()
 	{
-		// Assumes Init has run; Instance is null before that.
-		return Instance.L_IsConnected();
+		// Before Init has run there is no Instance, and so no connection.
+		return Instance != null && Instance.L_IsConnected();
 	}
 	/// <summary>
 	/// Disconnects and signs the user out of G+
@@ -157,7 +157,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 				Debug.Log("CALVAVEX Achievements: Show Achievements - No Connection");
 			// Retries with a forced login; on success C_ReconnectForAchievements calls this method
 			// again, this time connected.
-			Init(true, Instance.C_ReconnectForAchievements);
+			Init(true, C_ReconnectForAchievements);
 			return false;
 		}
 		
@@ -269,7 +269,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 				Debug.Log("CALVAVEX Leaderboards: Show All Leaderboards - No Connection");
 			// A single-leaderboard request that needs a reconnect ends up showing all leaderboards
 			// instead.
-			Init(true, Instance.C_ReconnectForLeaderboards);
+			Init(true, C_ReconnectForLeaderboards);
 			return;
 		}
 		
@@ -287,7 +287,7 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 		{
 			if(CALVAVEXWrappersCore.LogLevel >= LogLevel.ErrorsAndInitialisation)
 				Debug.Log("CALVAVEX Leaderboards: Show Leaderboard - No Connection");
-			Init(true, Instance.C_ReconnectForLeaderboards);
+			Init(true, C_ReconnectForLeaderboards);
 			return;
 		}
 		
@@ -389,12 +389,12 @@ public class CALVAVEX_ScoresAndAchievements : MonoBehaviour
 	/// Passed as the connection callback from ShowAchievements; only a successful connection
 	/// re-opens the view.
 	/// </summary>
-	private void C_ReconnectForAchievements(bool success)
+	private static void C_ReconnectForAchievements(bool success)
 	{
 		if(success)
 			ShowAchievements();
 	}
-	private void C_ReconnectForLeaderboards(bool success)
+	private static void C_ReconnectForLeaderboards(bool success)
 	{
 		if(success)
 			ShowAllLeaderboards();

@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -198,12 +200,20 @@ public class ServicesTests : IClassFixture<GameScene>
 		Assert.False(CALVAVEX_CrossPromotion.IsBannerOpen);
 		Assert.Equal(1f, Time.timeScale);
 
-		// The view time is kept: within 24 hours nothing opens; 25 hours later it does.
-		string viewed = PlayerPrefs.GetString("CrossPromoTime");
-		Assert.NotEqual("", viewed);
+		// The view time is kept: within 24 hours nothing opens and the view time stays; 25 hours later it
+		// opens, unless aborted while its image loads.
+		Assert.NotEqual("", PlayerPrefs.GetString("CrossPromoTime"));
+		Assert.Contains("Cooldown remaining", Printed(CALVAVEX_CrossPromotion.CreateCrossPromotion) + scene.Run("wait 1"));
+		string viewed = DateTime.UtcNow.AddHours(-1).ToString(CultureInfo.InvariantCulture);
+		PlayerPrefs.SetString("CrossPromoTime", viewed);
 		Assert.Contains("Cooldown remaining", Printed(CALVAVEX_CrossPromotion.CreateCrossPromotion) + scene.Run("wait 1"));
 		Assert.False(CALVAVEX_CrossPromotion.IsBannerOpen);
-		PlayerPrefs.SetString("CrossPromoTime", DateTime.UtcNow.AddHours(-25).ToString());
+		Assert.Equal(viewed, PlayerPrefs.GetString("CrossPromoTime"));
+		PlayerPrefs.SetString("CrossPromoTime", DateTime.UtcNow.AddHours(-25).ToString(CultureInfo.InvariantCulture));
+		CALVAVEX_CrossPromotion.CreateCrossPromotion();
+		CALVAVEX_CrossPromotion.Abort();
+		scene.Run("wait 1");
+		Assert.False(CALVAVEX_CrossPromotion.IsBannerOpen);
 		CALVAVEX_CrossPromotion.CreateCrossPromotion();
 		scene.Run("wait 1");
 		Assert.True(CALVAVEX_CrossPromotion.IsBannerOpen);
@@ -226,6 +236,17 @@ public class ServicesTests : IClassFixture<GameScene>
 	[Fact]
 	public void SignIn_LogoutStopsTheSilentSignIn_ShowCallsConnectFirst_LoginBringsUnlocksAndScoresBack()
 	{
+		// Before Init has made the wrapper, a call reports no connection.
+		CALVAVEX_ScoresAndAchievements wrapper = NoWrapperYet.Swap(null);
+		try
+		{
+			Assert.False(CALVAVEX_ScoresAndAchievements.IsConnected());
+			Assert.Contains("Submit Score - No Connection", Printed(() => CALVAVEX_ScoresAndAchievements.SubmitScore(Board, 5)));
+		}
+		finally
+		{
+			NoWrapperYet.Swap(wrapper);
+		}
 		Assert.True(CALVAVEX_ScoresAndAchievements.IsConnected());
 		bool loggedOut = false;
 		CALVAVEX_ScoresAndAchievements.Logout(() => loggedOut = true);
@@ -275,6 +296,30 @@ public class ServicesTests : IClassFixture<GameScene>
 		Assert.Equal(1, PlayerPrefs.GetInt("Achievement_" + Door));
 		Assert.True(AchievementManager.IsAchievementUnlocked(Achievements.LockTheDoor));
 		Assert.True(CALVAVEX_ScoresAndAchievements.IsAchievementUnlocked(Door));
+
+		// The next start (the achievements made anew) loads the unlock.
+		typeof(AchievementManager).GetField("achievements", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		AchievementManager.InitAchievements();
+		Assert.True(AchievementManager.IsAchievementUnlocked(Achievements.LockTheDoor));
+	}
+
+	[Fact]
+	public void WithoutItsAnalyticsObjectInTheScene_AnalyticsIsNotConnectedAndDropsEvents()
+	{
+		UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectOfType<GoogleAnalyticsV4>().gameObject);
+		scene.Run("wait 0.1");
+		try
+		{
+			CALVAVEX_Analytics.Init("id");
+			Assert.False(CALVAVEX_Analytics.IsConnected);
+			Assert.Contains("Analytics not connected", Printed(() => CALVAVEX_Analytics.LogEvent("Game", "Start")));
+		}
+		finally
+		{
+			new GameObject("GoogleAnalyticsV4").AddComponent<GoogleAnalyticsV4>();
+			CALVAVEX_Analytics.Init("id");
+		}
+		Assert.Contains("Analytics event: Game / Start", Printed(() => CALVAVEX_Analytics.LogEvent("Game", "Start")));
 	}
 
 	[Fact]
@@ -341,6 +386,17 @@ public class ServicesTests : IClassFixture<GameScene>
 		Assert.Equal(1, PlayerPrefs.GetInt("CALVAVEX_Messages_Rated"));
 		Assert.False(CALVAVEX_Messages.ShowRateGameMessage("Rate us", "Please", true));
 		Assert.Contains("answer: no dialog is open", scene.Run("answer RATED"));
+	}
+}
+
+// Reaches the wrapper's instance, as the game's start finds it before Init.
+class NoWrapperYet : CALVAVEX_ScoresAndAchievements
+{
+	public static CALVAVEX_ScoresAndAchievements Swap(CALVAVEX_ScoresAndAchievements wrapper)
+	{
+		CALVAVEX_ScoresAndAchievements old = Instance;
+		Instance = wrapper;
+		return old;
 	}
 }
 
