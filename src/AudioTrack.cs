@@ -98,11 +98,10 @@ public class AudioTrack : MonoBehaviour
     {
         if (AudioController.AudioOn)
         {
-            source.volume = start;
+            Volume = start;
             fadeDuration = duration;
             fadeTarget = end;
-            // Volume change per frame, not per second; fading from 1 to 0 over 0.5 s sets a step
-            // of -2.
+            // Volume change per second; fading from 1 to 0 over 0.5 s sets a step of -2.
             fadeStep = (end - start) / duration;
         }
         else
@@ -134,7 +133,7 @@ public class AudioTrack : MonoBehaviour
             fadeDuration -= Time.deltaTime;
             if (fadeDuration > 0f)
             {
-                Volume += fadeStep;
+                Volume += fadeStep * Time.deltaTime;
             }
             else
             {

@@ -314,10 +314,10 @@ public class GrappleMoon : BaseMoon
 				renderer.transform.rotation = Quaternion.Euler(0f, 0f, lockedAngle * Mathf.Rad2Deg + 180f);
 
 			fullRotations += (lockedSpeed * deltaTime);
-			// Ten pi radians is five full turns around one node.
+			// Ten pi radians is five full turns around one node, either way round.
 			if (Mathf.Abs(fullRotations) > Mathf.PI * 10f)
 				AchievementManager.UnlockAchievement(Achievements.Overnoded);
-			else if (fullRotations > Mathf.PI)
+			else if (Mathf.Abs(fullRotations) > Mathf.PI * 2f)
 				didFullRotation = true;
 
 			if (grappleReachedEdge != 10)
@@ -351,7 +351,8 @@ public class GrappleMoon : BaseMoon
 		{
 			if (!LockedInOrbit)
 			{
-				grapple.transform.position = grappleTarget.transform.position;
+				// The grapple flies out to the target, grappleSpeed for each 0.016 s.
+				grapple.transform.position = Vector3.MoveTowards(grapple.transform.position, grappleTarget.transform.position, grappleSpeed * deltaTime / 0.016f);
 				// The tether breaks if the ship drifts out of range before locking on.
 				if (Vector3.Distance(grapple.transform.position, transform.position) > grappleRange)
 					this.grappleTarget = null;

@@ -291,7 +291,11 @@ public class PlayerInput
 			}
 		}
 		else
+		{
 			buttons[button].holdTime = 0f;
+			// The next quick tap is a press again, not a double tap.
+			buttons[button].lastPressedTime = 0f;
+		}
 	}
 
 	public float GetHeldTime(GameButtons button)

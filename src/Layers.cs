@@ -30,9 +30,8 @@ public static class Layers
         int c = 0;
         for (int i = 0; i < layers.Length; ++i)
         {
-            // Layers are masked to 0–31; adding bits means a repeated layer carries into the next
-            // bit, e.g. layers 3 and 3 give 16 rather than 8.
-            c += 1 << (layers[i] & 31);
+            // Layers are masked to 0–31; OR leaves a repeated layer harmless.
+            c |= 1 << (layers[i] & 31);
         }
 
         return c;
@@ -44,7 +43,7 @@ public static class Layers
 
         for (int i = 0; i < layers.Length; ++i)
         {
-            // OR leaves duplicates harmless, unlike GetMultipleLayers.
+            // OR leaves duplicates harmless, as in GetMultipleLayers.
             mask.value |= 1 << (layers[i] & 31);
         }
 

@@ -34,6 +34,9 @@ public class LevelEdge : MonoBehaviour
 
 		leftEdge.sharedMaterial = material;
 		rightEdge.sharedMaterial = material;
+		// The single-player colours until SetColors picks the run's own.
+		currentBlocked = blockedColor;
+		currentPassable = passableColor;
 
 		// blocked starts false, so this call is not skipped and starts a fade to the blocked
 		// colour.
@@ -102,6 +105,8 @@ public class LevelEdge : MonoBehaviour
 	{
 		material.color = Color.white;
 		enabled = false;
+		// The material cloned in Init goes with the edge.
+		Destroy(material);
 	}
 
 	public void SetEdgeCollider(bool leftEdge, bool active)

@@ -127,12 +127,11 @@ public class LevelManager : MonoSingleton<LevelManager>
 		tracks[playerID].scoreManager.transform.localScale = Vector3.one;
 
 		// Later tracks share sprite arrays and the background texture with track 0, so track 0
-		// must be created first. The special planet pool gets track 0's normal planet sprites
-		// here, not its special ones.
+		// must be created first.
 		if (playerID != 0 && tracks[0] != null)
 		{
 			tracks[playerID].celestialBodyPool.sprites = tracks[0].celestialBodyPool.sprites;
-			tracks[playerID].specialPlanetPool.sprites = tracks[0].celestialBodyPool.sprites;
+			tracks[playerID].specialPlanetPool.sprites = tracks[0].specialPlanetPool.sprites;
 			tracks[playerID].bg.currentMaterial.mainTexture = tracks[0].bg.currentMaterial.mainTexture;
 		}
 	}
@@ -956,9 +955,8 @@ public class LevelManager : MonoSingleton<LevelManager>
 
 		UICamera.list[0].cachedCamera.targetTexture = tempRT;
 		UICamera.list[0].cachedCamera.Render();		
-		// The texture is created once and reused. A later capture after a resolution change keeps
-		// the first size and reads only that area.
-		if (capturedImage == null)
+		// The texture is created once and reused, and made anew when the resolution has changed.
+		if (capturedImage == null || capturedImage.width != tempRT.width || capturedImage.height != tempRT.height)
 		{
 			capturedImage = new Texture2D(tempRT.width, tempRT.height, TextureFormat.RGB24, false);			
 			capturedImage.name = "Screenshot";

@@ -26,12 +26,12 @@ public abstract class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
     protected virtual void Awake()
     {
         // The first instance to wake keeps the slot, unless Instance already found or created
-        // another one.
+        // another one; Instance may already have found this one.
         if (instance == null)
         {
             instance = this as T;
         }
-        else
+        else if (instance != this)
         {
             // Removes only the extra component, leaving its GameObject in place.
             GameObject.Destroy(this);

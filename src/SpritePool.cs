@@ -46,8 +46,10 @@ public class SpritePool : MonoBehaviour
 
     public BaseEntity GetFromPool(Vector3 position, Sprite sprite, Transform parent = null)
     {
-        BaseEntity currentUfo;
         lastIndex = (lastIndex + 1) % instances.Length;
+        // The first free instance from the next one in round-robin order; with none free, the next
+        // one itself.
+        BaseEntity currentUfo = instances[lastIndex];
         for (int i = lastIndex; i < lastIndex + instances.Length; i++)
         {
             if (instances[(i) % instances.Length].gameObject.activeSelf == false)
@@ -56,9 +58,6 @@ public class SpritePool : MonoBehaviour
                 break;
             }
         }
-
-        // The instance handed out is the next one in round-robin order.
-        currentUfo = instances[lastIndex];
 
         // A null parent leaves the instance at scene root until it is returned.
         currentUfo.transform.parent = parent;

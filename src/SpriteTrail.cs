@@ -64,7 +64,8 @@ public class SpriteTrail : TrailManager
                 {
                     // Uses the midpoint between the last emitted angle and the current one, so
                     // sprites on a curve line up with the path between them.
-                    temp.transform.rotation = Quaternion.Euler(0f, 0f, emissionPoint.rotation.eulerAngles.z + (previousAngle - emissionPoint.rotation.eulerAngles.z) * 0.5f);
+                    // The shorter way round, so 350 and 10 degrees meet at 0, not 180.
+                    temp.transform.rotation = Quaternion.Euler(0f, 0f, emissionPoint.rotation.eulerAngles.z + Mathf.DeltaAngle(emissionPoint.rotation.eulerAngles.z, previousAngle) * 0.5f);
                 }
                 else
                 {

@@ -65,6 +65,10 @@ public class TripleTrail : TrailManager
         // The old colour of the slot about to be replaced becomes the blend start.
         trailPreviousColor = GetTrailColor();
         trailNextColor = c;
+        if (!blendColors)
+        {
+            SetTrailColor(trailIndex, c);
+        }
     }
 
     #endregion

@@ -270,6 +270,12 @@ public class SoloRunRules : IClassFixture<GameScene>, IDisposable
 		NewRun();
 		CelestialBody body = moon.celestialBodies[0];
 		Place(body, 10f, 6f);
+		// The grapple flies out to the body: the frame it takes the body, it is on its way, not there.
+		Input.SetKey(KeyCode.Space, true);
+		for (int f = 0; moon.GetGrappleTarget() == null && f < 5; f++)
+			Frames(1);
+		Assert.Same(body, moon.GetGrappleTarget());
+		Assert.True(Vector3.Distance(moon.grapple.transform.position, body.transform.position) > 5f);
 		HoldUntilLocked();
 		Vector3 centre = body.transform.position;
 		// Passing 6 units from the centre: the orbit's radius is that closest distance, not the 11.7 of the grab.
@@ -420,5 +426,60 @@ public class SoloRunRules : IClassFixture<GameScene>, IDisposable
 			Assert.Equal(i >= 15, AchievementManager.IsAchievementUnlocked(Achievements.KindaClingy));
 		}
 		Assert.False(AchievementManager.IsAchievementUnlocked(Achievements.TooClingy));
+	}
+
+	// Slalom at height 300 is for a run with no full turn round a node, either way round.
+	[Fact]
+	public void SlalomIsLostByAFullClockwiseTurn_NotByHalfATurn()
+	{
+		AchievementManager.Resetachievement(Achievements.Slalom);
+		NewRun();
+		Place(moon.celestialBodies[0], 10f, -6f);
+		HoldUntilLocked();
+		Assert.True(moon.lockedSpeed < 0f);
+		// Radius 6 at 40 units/s: a full turn takes 57 frames.
+		Frames(70);
+		Assert.False(SlalomAt300());
+
+		NewRun();
+		Place(moon.celestialBodies[0], 10f, 6f);
+		HoldUntilLocked();
+		Frames(34);
+		Assert.True(SlalomAt300());
+	}
+
+	bool SlalomAt300()
+	{
+		Input.SetKey(KeyCode.Space, false);
+		Frames(1);
+		moon.transform.localPosition = new Vector3(0f, 301f, 0f);
+		Frames(1);
+		return AchievementManager.IsAchievementUnlocked(Achievements.Slalom);
+	}
+
+	[Fact]
+	public void ABodyPoolHandsOutAFreeBody_NotTheNextInTurnStillInUse()
+	{
+		SpritePool pool = LevelManager.GetTrack(1).specialPlanetPool;
+		pool.ReturnAllToPool();
+		Vector3 away = new Vector3(-5000f, 0f, 0f);
+		BaseEntity[] given = Enumerable.Range(0, pool.poolAmount).Select(i => pool.GetFromPool(away, (Sprite)null)).ToArray();
+		pool.ReturnToPool(given[4]);
+		Assert.Same(given[4], pool.GetFromPool(away, (Sprite)null));
+		pool.ReturnAllToPool();
+	}
+}
+
+// A track's edges, at the start before any run: the blocked colour, not an unset (clear) one.
+public class LevelEdgeTests : IClassFixture<GameScene>
+{
+	[Fact]
+	public void AtTheStartTheEdgesShowTheBlockedColour()
+	{
+		System.Reflection.BindingFlags own = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+		LevelEdge edge = (LevelEdge)typeof(Track).GetField("levelEdge", own).GetValue(LevelManager.GetTrack(0));
+		Renderer left = (Renderer)typeof(LevelEdge).GetField("leftEdge", own).GetValue(edge);
+		Assert.Equal((Color)typeof(LevelEdge).GetField("blockedColor", own).GetValue(edge), left.sharedMaterial.color);
+		Assert.True(edge.IsBlocking());
 	}
 }

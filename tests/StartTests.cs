@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 // Jobs 1, 16 and 17: the start, leaving, and moving through the menus with the keyboard.
@@ -18,6 +19,21 @@ public class StartTests
 			Assert.Contains("Analytics screen: main-menu", output);
 			Assert.DoesNotContain("Exception", output);
 		}
+	}
+
+	// A script may read a singleton in its own Awake, before the singleton's Awake has run.
+	[Fact]
+	public void ASingletonReadBeforeItsAwakeKeepsItself()
+	{
+		EngineLoop.BeginScene();
+		EarlyRead early = new GameObject("EarlyRead").AddComponent<EarlyRead>();
+		Assert.Same(early, EarlyRead.Instance);
+		EngineLoop.EndScene();
+		EngineLoop.Frame();
+		Assert.True(early != null);
+		Assert.Same(early, EarlyRead.Instance);
+		Object.Destroy(early.gameObject);
+		EngineLoop.Frame();
 	}
 
 	[Fact]
@@ -49,3 +65,5 @@ public class StartTests
 		}
 	}
 }
+
+class EarlyRead : MonoSingleton<EarlyRead> { }
