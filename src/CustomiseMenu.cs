@@ -88,8 +88,9 @@ public abstract class CustomiseMenu : MenuBase {
 			visibleCount++;
 		}
 
-		// visibleCount becomes the number of full rows, which the scroll clamp in Update uses.
-		visibleCount /= columns;
+		// visibleCount becomes the number of rows, a part-filled last row included, which the scroll
+		// clamp in Update uses.
+		visibleCount = (visibleCount + columns - 1) / columns;
 	}
 
 	protected override void ScreenOpening()
@@ -202,17 +203,31 @@ public abstract class CustomiseMenu : MenuBase {
 		{
 
 		    int oldIndex = currentIndex;
+		    // A step moves over one shown button, a row step over a row of them, as Reposition lays
+		    // them out; hidden buttons are passed over.
+		    int step = 0, steps = 1;
 		 	if( Input.GetKey(KeyCode.UpArrow) || Input.GetAxis("ControllerY") > 0.75)
-				currentIndex -= columns;
+			{
+				step = -1;
+				steps = columns;
+			}
 			else if( Input.GetKey(KeyCode.DownArrow) || Input.GetAxis("ControllerY") < -0.75)
-				currentIndex += columns;
+			{
+				step = 1;
+				steps = columns;
+			}
 			else if( Input.GetKey(KeyCode.LeftArrow) || Input.GetAxis("ControllerX") < -0.75)
-				currentIndex--;
+				step = -1;
 			else if( Input.GetKey(KeyCode.RightArrow) || Input.GetAxis("ControllerX") > 0.75)
-				currentIndex++;
+				step = 1;
 
 		    // Wraps around both ends: up from index 0 with 3 columns and 10 buttons goes to 7.
-		    currentIndex = MathsFunctions.mod(currentIndex, customiseButtons.Length);
+		    while (step != 0 && steps > 0)
+			{
+				currentIndex = MathsFunctions.mod(currentIndex + step, customiseButtons.Length);
+				if (!customiseButtons[currentIndex].IsHidden)
+					steps--;
+			}
 		    if(currentIndex != oldIndex){
 				controllerReset = 1f/buttonHoldRepeatSpeed;
 				customiseButtons[oldIndex].GetComponent<UIButton>().SendMessage("OnHover", false);

@@ -228,8 +228,8 @@ public class EndLevelMenu : MenuBase
     
     public void Share()
     {
-        // Throws when no screenshot was captured, since shareImage is then null.
-        byte[] bytes = shareImage.EncodeToPNG();
+        // With no screenshot captured, the text is shared alone.
+        byte[] bytes = shareImage != null ? shareImage.EncodeToPNG() : new byte[0];
         Debug.Log("Captured image byte length: " + bytes.Length);
 
         //Share to social Network

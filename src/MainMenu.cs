@@ -229,7 +229,7 @@ public class MainMenu : MenuBase
                     }
                     foreach(UIButton btn1 in humbleButtons)
                     {
-                        btn1.GetComponent<UISprite>().color = humbleColor;
+                        btn1.GetComponent<UISprite>().color = btn1.hover;
                         btn1.defaultColor = btn1.hover;
                         btn1.disabledColor = btn1.hover;
                     }

@@ -95,7 +95,7 @@ public class MenuBase : MonoBehaviour {
 
 	private void ResetNavigableButtons() {
 		// Any previous selection is dropped. The list is built once and later calls only restore
-		// each sprite's width to 40.
+		// each sprite's width to 40 and its alpha.
 		navigableIndex = lastNavigableIndex = -1;
 		if (navigableButtons == null) {
 			navigableButtons = new List<UISprite>();
@@ -110,6 +110,7 @@ public class MenuBase : MonoBehaviour {
 		} else {
 			for (int i = 0; i < navigableButtons.Count; ++i) {
 				navigableButtons[i].width = 40;
+				navigableButtons[i].alpha = 1f;
 			}
 		}
 	}
@@ -171,6 +172,8 @@ public class MenuBase : MonoBehaviour {
 		for (int i = 0; i < navigableButtons.Count; ++i) {
 			if (i != navigableIndex) {
 				EnableDisableButtonLabel(i, false);
+				// Only the selected sprite stays dimmed.
+				navigableButtons[i].alpha = 1f;
 			}
 		}
 		if (navigableIndex >= 0 && navigableIndex < navigableButtons.Count) {
@@ -227,7 +230,7 @@ public class MenuBase : MonoBehaviour {
 		// When keyboard navigation is off this always clears and returns true, even with no
 		// selection.
 		if ((navigableButtons != null && navigableIndex >= 0 && navigableIndex < navigableButtons.Count) || !navigableByKeyboard) {
-			if (lastNavigableIndex >= 0 && lastNavigableIndex < navigableButtons.Count) {
+			if (navigableButtons != null && lastNavigableIndex >= 0 && lastNavigableIndex < navigableButtons.Count) {
 				navigableButtons[lastNavigableIndex].width = 40;
 			}
 			lastNavigableIndex = navigableIndex;

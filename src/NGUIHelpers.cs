@@ -47,8 +47,7 @@ public class NGUIHelpers
 
     public static Vector3 GetScreenToWorld2D(Camera cam, Vector3 touchPos, Vector3 dir, float offset)
     {
-        // The ray comes from Camera.main, not from cam.
-        Ray ray = Camera.main.ScreenPointToRay(touchPos);
+        Ray ray = cam.ScreenPointToRay(touchPos);
 
         Plane facingPlane = new Plane(dir, Vector3.zero + dir * offset);
         float rayDistance = 0f;
