@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Jobs 6 and 7 through the player: the lobby, the six modes' end rules and the results screen.
+// Through the player: the lobby, the six modes' end rules and the results screen.
 public class MultiplayerTests
 {
 	// The screens shown by each `look`, in order.

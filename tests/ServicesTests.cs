@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 12 to 15: ads, cross-promotion, sign-in with leaderboards and achievements, messages, sharing and
+// Ads, cross-promotion, sign-in with leaderboards and achievements, messages, sharing and
 // analytics, through the plugin stand-ins; then the rules they rest on, in-process on the game's scene.
 public class ServicesTests : IClassFixture<GameScene>
 {
@@ -40,7 +40,7 @@ public class ServicesTests : IClassFixture<GameScene>
 	}
 
 	[Fact]
-	public void Job12_BannerOnTheMenusAndAnInterstitialOnTheFirstEndScreen_ThenInputAndReplayCachesAnother()
+	public void BannerOnTheMenusAndAnInterstitialOnTheFirstEndScreen_ThenInputAndReplayCachesAnother()
 	{
 		using (PlayerRun player = new PlayerRun())
 		{
@@ -62,7 +62,7 @@ public class ServicesTests : IClassFixture<GameScene>
 	}
 
 	[Fact]
-	public void Job13_OnALaterStartTheCrossPromotionOpensWhenFocusComesBackAfter30s_AndEscapeClosesIt()
+	public void OnALaterStartTheCrossPromotionOpensWhenFocusComesBackAfter30s_AndEscapeClosesIt()
 	{
 		using (PlayerRun player = new PlayerRun())
 		{
@@ -81,7 +81,7 @@ public class ServicesTests : IClassFixture<GameScene>
 	}
 
 	[Fact]
-	public void Job14_LeaderboardsAndAchievementsShowFromTheMainMenuSettingsAndTheEndScreen()
+	public void LeaderboardsAndAchievementsShowFromTheMainMenuSettingsAndTheEndScreen()
 	{
 		using (PlayerRun player = new PlayerRun())
 		{
@@ -100,7 +100,7 @@ public class ServicesTests : IClassFixture<GameScene>
 	}
 
 	[Fact]
-	public void Job15_SavedToTheGalleryWithItsMessageAnsweredAndShared_WithTheirAnalytics()
+	public void SavedToTheGalleryWithItsMessageAnsweredAndShared_WithTheirAnalytics()
 	{
 		using (PlayerRun player = new PlayerRun())
 		{

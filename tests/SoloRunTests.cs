@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Issue 4 through the player: the solo run (job 2), the tutorial (3), pause (4) and the end screen (5).
+// Through the player: the solo run, the tutorial, pause and the end screen.
 public class SoloRunTests
 {
 	const string Start = "wait 2; press Space; wait 0.1; release Space; ";

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 1, 16 and 17: the start, leaving, and moving through the menus with the keyboard.
+// The start, leaving, and moving through the menus with the keyboard.
 public class StartTests
 {
 	[Fact]
