@@ -24,8 +24,8 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
     /// Indexes themes by the selected enum value, so a Random selection must be resolved before
     /// reading it.
     /// </summary>
-    public static ThemeAsset ThemeAssets { get { return MonoSingleton<CustomisationManager>.Instance.themes[(int)Settings.selectedTheme]; } }
-    public static ThemeAsset NormalThemeAssets { get { return MonoSingleton<CustomisationManager>.Instance.themes[(int)0]; } }
+    public static ThemeAsset ThemeAssets { get { return Instance.themes[(int)Settings.selectedTheme]; } }
+    public static ThemeAsset NormalThemeAssets { get { return Instance.themes[0]; } }
 
     protected override void Awake()
     {
@@ -50,13 +50,13 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
         {
             // Picks 0 to 31 and steps down to the nearest unlocked character; index 0 is the
             // fallback if none is found.
-            c = (Characters)UnityEngine.Random.Range(0, 32);
+            c = (Characters)UnityEngine.Random.Range(0, (int)Characters.MAX);
             while (c > 0 && GetLockState(c) == LockState.Locked)
             {
                 c--;
             }
         }
-        return MonoSingleton<CustomisationManager>.Instance.characters[(int)c];
+        return Instance.characters[(int)c];
     }
 
     public static CustomisationAsset GetTrail()
@@ -68,13 +68,13 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
     {
         if (t == TrailType.Random)
         {
-            t = (TrailType)UnityEngine.Random.Range(0, 10);
+            t = (TrailType)UnityEngine.Random.Range(0, (int)TrailType.MAX);
             while (t > 0 && GetLockState(t) == LockState.Locked)
             {
                 t--;
             }
         }
-        return MonoSingleton<CustomisationManager>.Instance.trails[(int)t];
+        return Instance.trails[(int)t];
     }
 
     public static ThemeAsset GetTheme()
@@ -86,7 +86,7 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
     {
         if (t == Themes.Random)
         {
-            t = (Themes)UnityEngine.Random.Range(0, 7);
+            t = (Themes)UnityEngine.Random.Range(0, (int)Themes.MAX);
             // The loop only continues while the theme is Xmas2015 and locked, so it steps back at
             // most one place from it; other locked themes can still be returned.
             while (t > 0 && GetLockState(t) == LockState.Locked && t == Themes.Xmas2015)
@@ -94,37 +94,37 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
                 t--;
             }
         }
-        return MonoSingleton<CustomisationManager>.Instance.themes[(int)t];
+        return Instance.themes[(int)t];
     }
     public static LockState GetLockState(Characters c)
     {
         if (c == Characters.Random)
             return LockState.Unlocked;
         // Only the first 32 characters are stored; anything beyond counts as locked.
-        if ((int)c >= 32)
+        if ((int)c >= (int)Characters.MAX)
             return LockState.Locked;
-        return MonoSingleton<CustomisationManager>.Instance.characters[(int)c].lockState;
+        return Instance.characters[(int)c].lockState;
     }
 
     public static LockState GetLockState(TrailType t)
     {
         if (t == TrailType.Random)
             return LockState.Unlocked;
-        return MonoSingleton<CustomisationManager>.Instance.trails[(int)t].lockState;
+        return Instance.trails[(int)t].lockState;
     }
 
     public static LockState GetLockState(Themes t)
     {
         if (t == Themes.Random)
             return LockState.Unlocked;
-        return MonoSingleton<CustomisationManager>.Instance.themes[(int)t].lockState;
+        return Instance.themes[(int)t].lockState;
     }
 
     public static void SetLockState(Characters c, LockState state)
     {
         if (c == Characters.Random)
             return;
-        MonoSingleton<CustomisationManager>.Instance.characters[(int)c].lockState = state;
+        Instance.characters[(int)c].lockState = state;
         CALVAVEX_Analytics.LogEvent("Character", "Unlock", Enum.GetName(typeof(Characters), c));
     }
 
@@ -132,7 +132,7 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
     {
         if (t == TrailType.Random)
             return;
-        MonoSingleton<CustomisationManager>.Instance.trails[(int)t].lockState = state;
+        Instance.trails[(int)t].lockState = state;
         CALVAVEX_Analytics.LogEvent("Trail", "Unlock", Enum.GetName(typeof(TrailType), t));
     }
 
@@ -140,7 +140,7 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
     {
         if (t == Themes.Random)
             return;
-        MonoSingleton<CustomisationManager>.Instance.themes[(int)t].lockState = state;
+        Instance.themes[(int)t].lockState = state;
         CALVAVEX_Analytics.LogEvent("Theme", "Unlock", Enum.GetName(typeof(Themes), t));
     }
 
@@ -148,7 +148,7 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
     {
         if (Settings.selectedTheme == Themes.Random)
         {
-            Themes t = (Themes)UnityEngine.Random.Range(0, 7);
+            Themes t = (Themes)UnityEngine.Random.Range(0, (int)Themes.MAX);
             while (t > 0 && GetLockState(t) == LockState.Locked && t == Themes.Xmas2015)
             {
                 t--;
@@ -165,7 +165,7 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
     {
         Settings.selectedTheme = theme;
         // Out-of-range values fall back to Normal before the menu applies the theme.
-        if (Settings.selectedTheme < (Themes)(0) || (int)Settings.selectedTheme >= 7)
+        if (Settings.selectedTheme < 0 || (int)Settings.selectedTheme >= (int)Themes.MAX)
             Settings.selectedTheme = Themes.Normal;
 
         MainMenu menu = UIStateManager.GetMenu(UIMenus.MainMenu) as MainMenu;
@@ -197,55 +197,55 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
     public static void SaveCustomisables()
     {
         string toStore = ":c:";
-        for (int c = 0; c < 32; c++)
+        for (int c = 0; c < (int)Characters.MAX; c++)
         {
-            toStore += (int)MonoSingleton<CustomisationManager>.Instance.characters[c].lockState;
+            toStore += (int)Instance.characters[c].lockState;
         }
         toStore += ":t:";
-        for (int t = 0; t < 10; t++)
+        for (int t = 0; t < (int)TrailType.MAX; t++)
         {
-            toStore += ((int)MonoSingleton<CustomisationManager>.Instance.trails[t].lockState);
+            toStore += ((int)Instance.trails[t].lockState);
         }
         toStore += ":z:";
-        for (int t = 0; t < 7; t++)
+        for (int t = 0; t < (int)Themes.MAX; t++)
         {
-            toStore += ((int)MonoSingleton<CustomisationManager>.Instance.themes[t].lockState);
+            toStore += ((int)Instance.themes[t].lockState);
         }
         PlayerPrefs.SetString("customise", toStore);
     }
 
     public static void LoadCustomisables()
     {
-        string s = PlayerPrefs.GetString("customise", string.Empty);
+        string stored = PlayerPrefs.GetString("customise", string.Empty);
         bool loadChar = false, loadTrail = false, loadTheme = false;
         int startOffset = 0;
-        for (int i = 0; i < s.Length; i++)
+        for (int i = 0; i < stored.Length; i++)
         {
-            if (s[i] == ':')
+            if (stored[i] == ':')
             {
                 loadChar = loadTrail = loadTheme = false;
                 // Reads one character past the colon and skips the tag's closing colon; the digits
                 // after it index from startOffset.
-                if (s[i + 1] == 'c')
+                if (stored[i + 1] == 'c')
                     loadChar = true;
-                else if (s[i + 1] == 't')
+                else if (stored[i + 1] == 't')
                     loadTrail = true;
-                else if (s[i + 1] == 'z')
+                else if (stored[i + 1] == 'z')
                     loadTheme = true;
                 i += 2;
                 startOffset = i + 1;
             }
             else if (loadChar)
             {
-                MonoSingleton<CustomisationManager>.Instance.characters[i - startOffset].lockState = (LockState)(int.Parse(s[i].ToString()));
+                Instance.characters[i - startOffset].lockState = (LockState)(int.Parse(stored[i].ToString()));
             }
             else if (loadTrail)
             {
-                MonoSingleton<CustomisationManager>.Instance.trails[i - startOffset].lockState = (LockState)(int.Parse(s[i].ToString()));
+                Instance.trails[i - startOffset].lockState = (LockState)(int.Parse(stored[i].ToString()));
             }
             else if (loadTheme)
             {
-                MonoSingleton<CustomisationManager>.Instance.themes[i - startOffset].lockState = (LockState)(int.Parse(s[i].ToString()));
+                Instance.themes[i - startOffset].lockState = (LockState)(int.Parse(stored[i].ToString()));
             }
         }
         // Run after loading so conditions met before the last save show as unlockable.
