@@ -52,7 +52,7 @@ public class AchievementManager
     {
         string[] ids = new string[achievements.Count];
         int i = 0;
-        foreach(KeyValuePair<Achievements, Achievement> kvp in AchievementManager.achievements)
+        foreach(KeyValuePair<Achievements, Achievement> kvp in achievements)
         {
             ids[i++] = kvp.Value.ID;
         }

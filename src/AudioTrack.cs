@@ -149,6 +149,6 @@ public class AudioTrack : MonoBehaviour
     
     public void SetRandomTime()
     {
-        source.time = UnityEngine.Random.Range(0f, clip.length);
+        source.time = Random.Range(0f, clip.length);
     }
 }

@@ -18,7 +18,7 @@ public class FadeInOut : MonoBehaviour
     private bool fading;
 
     private float timer;
-    private bool toFade;
+    private bool delayedFadeIn;
 
 	void Start ()
     {
@@ -71,7 +71,7 @@ public class FadeInOut : MonoBehaviour
 
             if (timer <= 0)
             {
-                Fade(toFade);
+                Fade(delayedFadeIn);
             }
         }
     }
@@ -87,7 +87,7 @@ public class FadeInOut : MonoBehaviour
     /// </summary>
     public void FadeAfter(bool fadeIn, float waitTimer)
     {
-        toFade = fadeIn;
+        delayedFadeIn = fadeIn;
         timer = waitTimer;
     }
 }

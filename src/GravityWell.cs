@@ -10,12 +10,12 @@ public class GravityWell : BaseEntity
 
 	public void SetGravityRadius(CelestialBody parent)
 	{
-		this.Parent = parent;
+		Parent = parent;
 		// Radius grows faster than size, e.g. size 4 gives a radius of 8.
-		this.gravityRadius = Mathf.Pow(Parent.Size, 1.5f);
+		gravityRadius = Mathf.Pow(Parent.Size, 1.5f);
 		transform.localScale = Vector3.one * gravityRadius;
 		// Larger bodies spin faster; the direction is picked at random per body.
-		rotateSpeed = Parent.Size * ((UnityEngine.Random.value > 0.5f) ? 1 : -1);
+		rotateSpeed = Parent.Size * ((Random.value > 0.5f) ? 1 : -1);
 	}
 
 	void Update()
