@@ -257,17 +257,17 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
     {
         bool unlockedChars = false, unlockedTrails = false, unlockedThemes = false;
 
-        for (int i = 0; i < MonoSingleton<CustomisationManager>.Instance.characters.Length; i++)
+        for (int i = 0; i < Instance.characters.Length; i++)
         {
-            if (MonoSingleton<CustomisationManager>.Instance.characters[i].lockState == LockState.Locked)
+            if (Instance.characters[i].lockState == LockState.Locked)
             {
                 // A distance condition of zero means unlocked from the start, with no unlock
                 // alert.
-                if (MonoSingleton<CustomisationManager>.Instance.characters[i].unlockCondition == UnlockCondition.Distance && MonoSingleton<CustomisationManager>.Instance.characters[i].distance == 0)
+                if (Instance.characters[i].unlockCondition == UnlockCondition.Distance && Instance.characters[i].distance == 0)
                 {
                     SetLockState((Characters)i, LockState.Unlocked);
                 }
-                else if (MonoSingleton<CustomisationManager>.Instance.characters[i].CanUnlock())
+                else if (Instance.characters[i].CanUnlock())
                 {
                     // Met conditions become Unlockable rather than Unlocked, leaving the final
                     // unlock to the player and raising the alert.
@@ -275,59 +275,59 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
                     unlockedChars = true;
                 }
             }
-            else if (MonoSingleton<CustomisationManager>.Instance.characters[i].lockState == LockState.Unlockable)
+            else if (Instance.characters[i].lockState == LockState.Unlockable)
             {
                 unlockedChars = true;
             }
         }
 
-        for (int i = 0; i < MonoSingleton<CustomisationManager>.Instance.trails.Length; i++)
+        for (int i = 0; i < Instance.trails.Length; i++)
         {
-            if (MonoSingleton<CustomisationManager>.Instance.trails[i].lockState == LockState.Locked)
+            if (Instance.trails[i].lockState == LockState.Locked)
             {
-                if (MonoSingleton<CustomisationManager>.Instance.trails[i].unlockCondition == UnlockCondition.Distance && MonoSingleton<CustomisationManager>.Instance.trails[i].distance == 0)
+                if (Instance.trails[i].unlockCondition == UnlockCondition.Distance && Instance.trails[i].distance == 0)
                 {
                     SetLockState((TrailType)i, LockState.Unlocked);
                 }
-                else if (MonoSingleton<CustomisationManager>.Instance.trails[i].CanUnlock())
+                else if (Instance.trails[i].CanUnlock())
                 {
                     SetLockState((TrailType)i, LockState.Unlockable);
                     unlockedTrails = true;
                 }
             }
-            else if (MonoSingleton<CustomisationManager>.Instance.trails[i].lockState == LockState.Unlockable)
+            else if (Instance.trails[i].lockState == LockState.Unlockable)
             {
                 unlockedTrails = true;
             }
         }
 
-        for (int i = 0; i < MonoSingleton<CustomisationManager>.Instance.themes.Length; i++)
+        for (int i = 0; i < Instance.themes.Length; i++)
         {
-            if (MonoSingleton<CustomisationManager>.Instance.themes[i].lockState == LockState.Locked)
+            if (Instance.themes[i].lockState == LockState.Locked)
             {
-                if (MonoSingleton<CustomisationManager>.Instance.themes[i].unlockCondition == UnlockCondition.Distance && MonoSingleton<CustomisationManager>.Instance.themes[i].distance == 0)
+                if (Instance.themes[i].unlockCondition == UnlockCondition.Distance && Instance.themes[i].distance == 0)
                 {
                     SetLockState((Themes)i, LockState.Unlocked);
                 }
-                else if (MonoSingleton<CustomisationManager>.Instance.themes[i].CanUnlock())
+                else if (Instance.themes[i].CanUnlock())
                 {
                     SetLockState((Themes)i, LockState.Unlockable);
-                    // Newly unlockable theme index 2 queues a one-off switch to Xmas2015 applied
-                    // by CheckOverrides.
-                    if (i == 2) SetOverrideTheme(Themes.Xmas2015);
+                    // A newly unlockable Xmas2015 queues a one-off switch to it, applied by
+                    // CheckOverrides.
+                    if (i == (int)Themes.Xmas2015) SetOverrideTheme(Themes.Xmas2015);
                     unlockedThemes = true;
                 }
             }
-            else if (MonoSingleton<CustomisationManager>.Instance.themes[i].lockState == LockState.Unlockable)
+            else if (Instance.themes[i].lockState == LockState.Unlockable)
             {
                 unlockedThemes = true;
             }
         }
 
-        SetUnlockAlert(unlockedChars || unlockedTrails || unlockedThemes, MonoSingleton<CustomisationManager>.Instance.newUnlockAlerts);
-        SetUnlockAlert(unlockedChars, MonoSingleton<CustomisationManager>.Instance.characterUnlockAlerts);
-        SetUnlockAlert(unlockedTrails, MonoSingleton<CustomisationManager>.Instance.trailUnlockAlerts);
-        SetUnlockAlert(unlockedThemes, MonoSingleton<CustomisationManager>.Instance.themeUnlockAlerts);
+        SetUnlockAlert(unlockedChars || unlockedTrails || unlockedThemes, Instance.newUnlockAlerts);
+        SetUnlockAlert(unlockedChars, Instance.characterUnlockAlerts);
+        SetUnlockAlert(unlockedTrails, Instance.trailUnlockAlerts);
+        SetUnlockAlert(unlockedThemes, Instance.themeUnlockAlerts);
     }
     private static Themes chosenOverrideTheme;
     public static void SetOverrideTheme(Themes theme)
