@@ -14,7 +14,7 @@ public class InputManager : MonoSingleton<InputManager>
 	/// <summary>
 	/// Input stays locked while the duration set by CancelInput has not yet counted down to zero.
 	/// </summary>
-	public static bool InputLocked { get { return MonoSingleton<InputManager>.Instance.lockedDuration > 0f; } }
+	public static bool InputLocked { get { return Instance.lockedDuration > 0f; } }
 
 	void Awake()
 	{
@@ -49,37 +49,37 @@ public class InputManager : MonoSingleton<InputManager>
 
 	public static void CancelInput(float duration = 0f)
 	{
-		MonoSingleton<InputManager>.Instance.lockedDuration = duration;
+		Instance.lockedDuration = duration;
 
 		for (int i = 0; i < SupportedPlayers; i++)
-			MonoSingleton<InputManager>.Instance.playerInput[i].SetState(GameButtons.AllAny, InputState.None);
+			Instance.playerInput[i].SetState(GameButtons.AllAny, InputState.None);
 	}
 
 	public static void ClearDoubleTap(int playerID, GameButtons button)
 	{
-		MonoSingleton<InputManager>.Instance.playerInput[playerID].ClearDoubleTap(button);
+		Instance.playerInput[playerID].ClearDoubleTap(button);
 	}
 
 	public static InputState GetInputState(int playerID, GameButtons button)
 	{
-		return MonoSingleton<InputManager>.Instance.playerInput[playerID].GetState(button);
+		return Instance.playerInput[playerID].GetState(button);
 	}
 
 	public static bool IsDown(int playerID, GameButtons button)
 	{
-		return MonoSingleton<InputManager>.Instance.playerInput[playerID].IsDown(button);
+		return Instance.playerInput[playerID].IsDown(button);
 	}
 
 	public static bool IsUp(int playerID, GameButtons button)
 	{
-		return MonoSingleton<InputManager>.Instance.playerInput[playerID].IsUp(button);
+		return Instance.playerInput[playerID].IsUp(button);
 	}
 
 	public static bool IsAnyInState(InputState state, GameButtons button)
 	{
 		for (int i = 0; i < SupportedPlayers; i++)
 		{
-			if (MonoSingleton<InputManager>.Instance.playerInput[i].IsInState(button, state))
+			if (Instance.playerInput[i].IsInState(button, state))
 				return true;
 		}
 
@@ -93,22 +93,22 @@ public class InputManager : MonoSingleton<InputManager>
 
 	public static float GetHeldTime(int playerID, GameButtons button)
 	{
-		return MonoSingleton<InputManager>.Instance.playerInput[playerID].GetHeldTime(button);
+		return Instance.playerInput[playerID].GetHeldTime(button);
 	}
 
 	public static bool IsControllerConnected(int playerID)
 	{
 		// For optimisation, this is only run once per tick.
-		if (MonoSingleton<InputManager>.Instance.controllerCheckTick != Time.frameCount)
+		if (Instance.controllerCheckTick != Time.frameCount)
 		{
-			MonoSingleton<InputManager>.Instance.controllerCheckTick = Time.frameCount;
+			Instance.controllerCheckTick = Time.frameCount;
 			string[] joysticks = Input.GetJoystickNames();
 
 			for (int i = 0; i < SupportedPlayers; i++)
-				MonoSingleton<InputManager>.Instance.controllerConnected[i] = (joysticks.Length > i && !string.IsNullOrEmpty(joysticks[i]));
+				Instance.controllerConnected[i] = (joysticks.Length > i && !string.IsNullOrEmpty(joysticks[i]));
 		}
 		
-		return MonoSingleton<InputManager>.Instance.controllerConnected[playerID];
+		return Instance.controllerConnected[playerID];
 	}
 }
 
