@@ -134,7 +134,7 @@ public class PlayersScreen : MenuBase
         gameMode++;
 
         // Mode values 7 and above wrap back to Time Attack.
-        if ((int)gameMode >= 7)
+        if ((int)gameMode >= (int)GameMode.MAX)
         {
             gameMode = GameMode.MPTimeLimit;
         }
@@ -388,17 +388,17 @@ public class PlayersScreen : MenuBase
         Settings.MultiplayerCharacters[playerID]++;
         // Skips locked characters and wraps at 32 to Characters.Normal; this only ends if at least
         // one character is unlocked.
-        while (CustomisationManager.GetLockState((Characters)Settings.MultiplayerCharacters[playerID]) == LockState.Locked)
+        while (CustomisationManager.GetLockState(Settings.MultiplayerCharacters[playerID]) == LockState.Locked)
         {
             Settings.MultiplayerCharacters[playerID]++;
 
-            if ((int)Settings.MultiplayerCharacters[playerID] >= 32)
+            if ((int)Settings.MultiplayerCharacters[playerID] >= (int)Characters.MAX)
             {
                 Settings.MultiplayerCharacters[playerID] = Characters.Normal;
             }
         }
 
-        moons[playerID].sprite2D = CustomisationManager.GetCharacter((Characters)Settings.MultiplayerCharacters[playerID]).thumbnail;
+        moons[playerID].sprite2D = CustomisationManager.GetCharacter(Settings.MultiplayerCharacters[playerID]).thumbnail;
         // The moon shows the hat thumbnail at half its texture size.
         moons[playerID].width = (int)(moons[playerID].sprite2D.textureRect.width * 0.5f);
         moons[playerID].height = (int)(moons[playerID].sprite2D.textureRect.height * 0.5f);

@@ -40,22 +40,22 @@ public class UIMoon : MonoSingleton<UIMoon> {
             {
             	// A random trail steps down to the nearest unlocked type, ending at type 0 if none
             	// is found.
-            	trailType = ((TrailType)(Random.Range(0,10)));
+            	trailType = ((TrailType)(Random.Range(0,(int)TrailType.MAX)));
 
             	//Make the random selection from unlocked ones only
-            	while(trailType != 0 && CustomisationManager.GetLockState(trailType) == LockState.Locked)
+            	while(trailType != TrailType.ThreeLine && CustomisationManager.GetLockState(trailType) == LockState.Locked)
             		trailType --;
             }
 
             // Trail types outside 0 to 9 fall back to ThreeLine.
-            if(trailType < 0 || (int)trailType >=10)
+            if(trailType < 0 || (int)trailType >=(int)TrailType.MAX)
                 trailType = TrailType.ThreeLine;
 
             if(trail == null || currentType != trailType)
             {
                 SetTrailType(trailType);
             }    
-            else if(trailType == 0 && !trail.canBeColored)
+            else if(trailType == TrailType.ThreeLine && !trail.canBeColored)
             {
             	trail.canBeColored = true;
             }
