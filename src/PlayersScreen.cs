@@ -211,9 +211,9 @@ public class PlayersScreen : MenuBase
         UIStateManager.SwitchScreen(UIMenus.MainMenu);
     }
 
-    void SetTimer(float f, bool visible)
+    void SetTimer(float seconds, bool visible)
     {
-        timer = f;
+        timer = seconds;
         timerLabel.text = Mathf.RoundToInt(timer).ToString();
         timerLabel.enabled = visible;
     }

@@ -11,7 +11,7 @@ public class ReplayHack : MonoBehaviour
 
     public EndLevelMenu EndLevelMenuObject;
 
-    private float timeSinceLastClick = 0;
+    private float lastClickTime = 0;
 
 	void Start ()
     {
@@ -27,9 +27,9 @@ public class ReplayHack : MonoBehaviour
             {
                 // Ignores clicks within 2 seconds of the last accepted one, using real time so
                 // pausing does not affect it.
-                if(Time.realtimeSinceStartup - timeSinceLastClick > 2)
+                if(Time.realtimeSinceStartup - lastClickTime > 2)
                 {
-                    timeSinceLastClick = Time.realtimeSinceStartup;
+                    lastClickTime = Time.realtimeSinceStartup;
 
                     HandleClick();
                 }

@@ -108,8 +108,8 @@ if (Vector3.Distance(transform.position, lastPos) < minVertexDistance) return;
 	/// rebuild.
 	/// </summary>
 	void Rebuild(RebuildMode rebuildMode){
-		int Count = this.Count;
-		if(Count == maxPoints) return;
+		int count = Count;
+		if(count == maxPoints) return;
 		
 		if(vertices == null){rebuildMode = RebuildMode.RebuildAll;}
 
@@ -120,7 +120,7 @@ if (Vector3.Distance(transform.position, lastPos) < minVertexDistance) return;
 			vertices[0] = points[(endIndex-1+maxPoints)%maxPoints].position - transform.right * (width*0.5f);
 		} else {
 			if(rebuildMode == RebuildMode.PointAdded){
-				for (int i = vertices.Count / 2; i < Count-1; i++) {
+				for (int i = vertices.Count / 2; i < count-1; i++) {
 					int index = (startIndex + i) % maxPoints;
 
 					vertices.Insert(0, points[index].position + transform.right * (width*0.5f));
@@ -139,12 +139,12 @@ if (Vector3.Distance(transform.position, lastPos) < minVertexDistance) return;
 					triangles.Insert(0, idx + 1);
 				}
 			} else if (rebuildMode == RebuildMode.RebuildAll) {
-				vertices = new List<Vector3>(Count * 2);
-				triangles = new List<int>((Count-1) * 6);
+				vertices = new List<Vector3>(count * 2);
+				triangles = new List<int>((count-1) * 6);
 				
 				// The walk stops at the first disabled point, so points cleared by Clear are not
 				// drawn.
-				for (int i = 0; i < Count; i++) {
+				for (int i = 0; i < count; i++) {
 					int index = (startIndex + i) % maxPoints;
 					
 					if(!points[index].enabled)
@@ -213,7 +213,7 @@ if (Vector3.Distance(transform.position, lastPos) < minVertexDistance) return;
 		}
 
 		// The trail is shown only once two points exist to make a segment.
-		if(this.Count >= 2)
+		if(Count >= 2)
 			trailObj.GetComponent<Renderer>().enabled = true;
 	}
 }
