@@ -443,11 +443,11 @@ public class GrappleMoon : BaseMoon
 
 		targetAngle = angle;
 
-		Vector3 posiiton = orbitCentre;
+		Vector3 ringPosition = orbitCentre;
 		// The ring is pushed back to z 10 so it draws behind; orbitCentre itself is flattened to z
 		// 0.
-		posiiton.z = 10f;
-		orbitCircle.transform.position = posiiton;
+		ringPosition.z = 10f;
+		orbitCircle.transform.position = ringPosition;
 		orbitCentre.z = 0f;
 		orbitCircle.renderer.enabled = true;
 		// Scaled by 1.325 so the ring sprite's visual radius matches the orbit distance.

@@ -10,8 +10,8 @@ public class InstantiateWithPrefab : MonoBehaviour
 
     void Awake()
     {
-        GameObject g = GameObject.Instantiate(prefab, transform.position, transform.rotation) as GameObject;
-        g.transform.parent = transform.parent;
+        GameObject instance = GameObject.Instantiate(prefab, transform.position, transform.rotation) as GameObject;
+        instance.transform.parent = transform.parent;
 
         // Destroyed during Awake, so it has no lasting effect on the scene.
         GameObject.Destroy(gameObject);

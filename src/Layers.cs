@@ -27,14 +27,14 @@ public static class Layers
 
     public static int GetMultipleLayers(params int[] layers)
     {
-        int c = 0;
+        int layerBits = 0;
         for (int i = 0; i < layers.Length; ++i)
         {
             // Layers are masked to 0–31; OR leaves a repeated layer harmless.
-            c |= 1 << (layers[i] & 31);
+            layerBits |= 1 << (layers[i] & 31);
         }
 
-        return c;
+        return layerBits;
     }
 
     public static LayerMask ToLayerMask(params int[] layers)
@@ -53,8 +53,7 @@ public static class Layers
     public static LayerMask ToLayerMask(int layer)
     {
         // The single-layer overload does not mask the layer to 0–31.
-        LayerMask mask = (1 << layer);
-        return mask;
+        return 1 << layer;
     }
 
     public static void AddLayerToMask(ref LayerMask mask, int layer)
@@ -127,14 +126,14 @@ public static class Layers
 
     public static bool ContainsOnly(this LayerMask mask, params int[] layers)
     {
-        int c = 0;
+        int layerBits = 0;
 
         for (int i = 0; i < layers.Length; ++i)
         {
-            c |= 1 << (layers[i] & 31);
+            layerBits |= 1 << (layers[i] & 31);
         }
 
-        return (c ^ mask.value) == 0;
+        return (layerBits ^ mask.value) == 0;
     }
 
     public static string[] ValueToNames(this LayerMask mask)

@@ -21,7 +21,7 @@ public class SpritePool : MonoBehaviour
         instances = new BaseEntity[poolAmount];
         for (int i = 0; i < instances.Length; i++)
         {
-            instances[i] = GameObject.Instantiate(prefab) as BaseEntity;
+            instances[i] = GameObject.Instantiate(prefab);
             // Parked under the pool while inactive; ReturnToPool puts them back here.
             instances[i].transform.parent = transform;
             instances[i].gameObject.SetActive(false);
@@ -49,36 +49,36 @@ public class SpritePool : MonoBehaviour
         lastIndex = (lastIndex + 1) % instances.Length;
         // The first free instance from the next one in round-robin order; with none free, the next
         // one itself.
-        BaseEntity currentUfo = instances[lastIndex];
+        BaseEntity entity = instances[lastIndex];
         for (int i = lastIndex; i < lastIndex + instances.Length; i++)
         {
             if (instances[(i) % instances.Length].gameObject.activeSelf == false)
             {
-                currentUfo = instances[(i) % instances.Length];
+                entity = instances[(i) % instances.Length];
                 break;
             }
         }
 
         // A null parent leaves the instance at scene root until it is returned.
-        currentUfo.transform.parent = parent;
+        entity.transform.parent = parent;
 
         if (sprite != null)
         {
-            currentUfo.renderer.sprite = sprite;
+            entity.renderer.sprite = sprite;
         }
 
         // localPosition makes position relative to the given parent.
         if (localPosition)
         {
-            currentUfo.transform.localPosition = position;
+            entity.transform.localPosition = position;
         }
         else
         {
-            currentUfo.transform.position = position;
+            entity.transform.position = position;
         }
 
-        currentUfo.gameObject.SetActive(true);
-        return currentUfo;
+        entity.gameObject.SetActive(true);
+        return entity;
     }
 
     public void ReturnToPool(BaseEntity entity)

@@ -61,13 +61,13 @@ public class TrailManager : BaseEntity
 	/// </summary>
 	protected virtual IEnumerator ResetTrailRenderers() {
 		if (trails.Length == 0) { yield break; }
-		float t = trails[0].time;
+		float savedTime = trails[0].time;
 		for (int i = 0; i < trails.Length; ++i) {
 			trails[i].time = -1;
 		}
 		yield return 1;
 		for (int i = 0; i < trails.Length; ++i) {
-			trails[i].time = t;
+			trails[i].time = savedTime;
 		}
 		ResetColors();
 	}
