@@ -232,8 +232,7 @@ public class GrappleMoon : BaseMoon
 			nextColorTimer -= Time.deltaTime;
 
 			// Fades from previousColor to nextColor as the timer runs down over DrainTime.
-			Color c = Color.Lerp(nextColor, previousColor, nextColorTimer / DrainTime);
-			grapple.SetColor(c);
+			grapple.SetColor(Color.Lerp(nextColor, previousColor, nextColorTimer / DrainTime));
 			trail.SetColorBlend(nextColorTimer / DrainTime);
 		}
 
@@ -258,14 +257,14 @@ public class GrappleMoon : BaseMoon
 				{
 					if (grappleTarget == null)
 					{
-						distanceLastTouch = this.transform.position.y;
+						distanceLastTouch = transform.position.y;
 						// The moon is not grappling
 						if (Vector3.Distance(grapple.transform.position, transform.position) < Time.deltaTime / 0.016f)
 						{
 							// The previous target is passed in, presumably to exclude it from the
 							// search.
 							CelestialBody body = GetClosestCelestialBody(transform.position, velocity, grappleRange, true, lastGrappleTarget);
-							this.grappleTarget = body;
+							grappleTarget = body;
 							if (body != null)
 							{
 								AudioController.Play("grapple launch", .6f);
@@ -355,7 +354,7 @@ public class GrappleMoon : BaseMoon
 				grapple.transform.position = Vector3.MoveTowards(grapple.transform.position, grappleTarget.transform.position, grappleSpeed * deltaTime / 0.016f);
 				// The tether breaks if the ship drifts out of range before locking on.
 				if (Vector3.Distance(grapple.transform.position, transform.position) > grappleRange)
-					this.grappleTarget = null;
+					grappleTarget = null;
 				else if (Vector3.Distance(grapple.transform.position, grappleTarget.transform.position) < .05f)
 				{
 					GrappleHitTarget();
@@ -520,8 +519,8 @@ public class GrappleMoon : BaseMoon
 
 	void OnCollisionEnter(Collision c)
 	{
-		// Layer 12 holds nodes; touching one ends the run.
-		if (c.gameObject.layer == 12)
+		// The Planet layer holds nodes; touching one ends the run.
+		if (c.gameObject.layer == Layers.Planet)
 		{
 			GrappleRelease();
 
@@ -537,7 +536,7 @@ public class GrappleMoon : BaseMoon
 
 	protected virtual void OnTriggerEnter(Collider c)
 	{
-		if (c.gameObject.layer == 12)
+		if (c.gameObject.layer == Layers.Planet)
 		{
 			GrappleRelease();
 

@@ -20,7 +20,7 @@ public class LeaderboardManager
         // Sized for the single leaderboard; a new leaderboard must be added here as well as to the
         // map.
         string[] ids = new string[1];
-        ids[0] = LeaderboardManager.GetLeaderboardID(Leaderboards.BestDistance);
+        ids[0] = GetLeaderboardID(Leaderboards.BestDistance);
         return ids;
     }
 

@@ -44,14 +44,14 @@ public class ScreenShake : BaseEntity
                         updatePhaseTimer = updatePhase;
                         // Strength falls in a straight line; halfway through, the offset is half
                         // the magnitude.
-                        target = Vector3.Scale(UnityEngine.Random.onUnitSphere * (magnitude * (durationTimer / duration)), shakeDimensions);
+                        target = Vector3.Scale(Random.onUnitSphere * (magnitude * (durationTimer / duration)), shakeDimensions);
                     }
                 }
             }
             else if (transform.localPosition == target)
             {
                 // Stops only once it is back exactly at the target.
-                this.shaking = false;
+                shaking = false;
                 return;
             }
             

@@ -15,7 +15,7 @@ public class ThemesMenu : CustomiseMenu
     protected override CustomiseButton InitialiseButton(CustomiseMenu menu, GameObject buttonPrefab, int index)
     {
         // The button script is added to a fresh copy of the prefab at runtime.
-        ThemeButton buttonComponent = (Instantiate(buttonPrefab) as GameObject).AddComponent<ThemeButton>();
+        ThemeButton buttonComponent = Instantiate(buttonPrefab).AddComponent<ThemeButton>();
         buttonComponent.myTheme = (Themes)index;
         buttonComponent.Init(menu);
 
@@ -43,7 +43,7 @@ public class ThemesMenu : CustomiseMenu
     protected override int GetLength()
     {
         // Number of theme buttons the base menu asks this class to build.
-        return 7;
+        return (int)Themes.MAX;
     }
 
 }
