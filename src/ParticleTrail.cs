@@ -60,15 +60,15 @@ public class ParticleTrail : TrailManager
         }
     }
 
-    public override void SetColorBlend(float drainTime)
+    public override void SetColorBlend(float blend)
     {
 		if(!canBeColored) { return; }
 
         if (blendColors)
         {
-            // drainTime 1 gives the previous colour and 0 the next, so the blend moves toward the
-            // new colour as drainTime falls.
-            particles.startColor = Color.Lerp(trailNextColor, trailPreviousColor, drainTime);
+            // blend 1 gives the previous colour and 0 the next, so the blend moves toward the
+            // new colour as blend falls.
+            particles.startColor = Color.Lerp(trailNextColor, trailPreviousColor, blend);
         }
     }
 

@@ -126,11 +126,11 @@ public class SpriteTrail : TrailManager
         }
     }
 
-    public override void SetColorBlend(float drainTime)
+    public override void SetColorBlend(float blend)
     {
         if (!canBeColored || !blendColors) { return; }
-        // drainTime 1 gives the previous colour and 0 the next one.
-        color = Color.Lerp(trailNextColor, trailPreviousColor, drainTime);
+        // blend 1 gives the previous colour and 0 the next one.
+        color = Color.Lerp(trailNextColor, trailPreviousColor, blend);
     }
 
     #endregion

@@ -119,10 +119,10 @@ public class TrailManager : BaseEntity
 		}
 	}
 	
-	public virtual void SetColorBlend(float drainTime) {
+	public virtual void SetColorBlend(float blend) {
 		if (!canBeColored || !blendColors) return;
-		// A drainTime of 0 gives the new colour and 1 the previous one.
-		SetTrailColor(trailIndex, Color.Lerp(trailNextColor, trailPreviousColor, drainTime));
+		// A blend of 0 gives the new colour and 1 the previous one.
+		SetTrailColor(trailIndex, Color.Lerp(trailNextColor, trailPreviousColor, blend));
 	}
 	
 	public void JagTrails(Vector3 killNormal) {
