@@ -16,7 +16,7 @@ public class CharactersMenu : CustomiseMenu
     {
         // The button script is added at runtime to a fresh copy of the prefab, so the prefab
         // itself carries no CharacterButton.
-        CharacterButton buttonComponent = (Instantiate(buttonPrefab) as GameObject).AddComponent<CharacterButton>();
+        CharacterButton buttonComponent = Instantiate(buttonPrefab).AddComponent<CharacterButton>();
         buttonComponent.myCharacter = (Characters)index;
         buttonComponent.Init(menu);
 
@@ -60,6 +60,6 @@ public class CharactersMenu : CustomiseMenu
     protected override int GetLength()
     {
         // Character count; ChangeHat in PlayersScreen wraps at the same 32.
-        return 32;
+        return (int)Characters.MAX;
     }
 }

@@ -16,10 +16,10 @@ public class GameScreen : MenuBase
 
 		//play music if not already playing
 		if(AudioController.GetMusic() == null || AudioController.GetMusic().audioID != "OneMoreLine_Revision2_slatemaster") {
-			var music = AudioController.PlayMusic("OneMoreLine_Revision2_slatemaster");
+			AudioController.PlayMusic("OneMoreLine_Revision2_slatemaster");
 		}
 
-		Transform hashtag = this.transform.GetChild(0).FindChild("Hashtag");
+		Transform hashtag = transform.GetChild(0).FindChild("Hashtag");
 
         if(hashtag != null)
         {

@@ -109,9 +109,9 @@ public class Track : MonoBehaviour
 		levelEdge.Init();
 
 		LevelManager level = MonoSingleton<LevelManager>.Instance;
-		moon = (GrappleMoon)Instantiate(level.grapplemoonPrefab);
-		moon.grapple = (Grapple)Instantiate(level.grapplePrefab);
-		moon.orbitCircle = (GravityWell)Instantiate(level.gravityRingPrefab);
+		moon = Instantiate(level.grapplemoonPrefab);
+		moon.grapple = Instantiate(level.grapplePrefab);
+		moon.orbitCircle = Instantiate(level.gravityRingPrefab);
 		moon.grapple.parent = moon.transform;
 		moon.track = this;
 		moon.trackEdge = levelEdge;
@@ -134,7 +134,7 @@ public class Track : MonoBehaviour
 	{
 		float aspect = Screen.height > 0 ? (float)Screen.width / Screen.height : 1f;
 		multiplayerCameraSize = Mathf.Max(MinCameraSize, ViewHalfWidth / aspect);
-		gameCameraSize = LevelManager.allOnOneTrack ? multiplayerCameraSize : Mathf.Max(MinCameraSize, ViewHalfWidth * Mathf.Clamp(players, 1, 4) / aspect);
+		gameCameraSize = LevelManager.allOnOneTrack ? multiplayerCameraSize : Mathf.Max(MinCameraSize, ViewHalfWidth * Mathf.Clamp(players, 1, InputManager.SupportedPlayers) / aspect);
 	}
 
 	/// <summary>
