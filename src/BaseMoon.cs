@@ -212,7 +212,7 @@ public class BaseMoon : BaseEntity {
       if(Dying && deadTimer > 0)
       {
           deadTimer -= Time.deltaTime;
-          CelestialBody.SetRotationScale(deadTimer / 2);
+          CelestialBody.SetRotationScale(deadTimer / deadTimerMax);
           
           if(deadTimer <= 0) {
               SetDead();

@@ -21,7 +21,7 @@ public class CALVAVEX_CrossPromotion : MonoBehaviour
 	float bannerWidth;
 	float bannerHeight;
 	DateTime AppLostFocusTime = new DateTime();
-	private static float tempCooldownRemaining;
+	private static float hoursSinceLastView;
 	public static  Action<bool> CrossPromotionPanelActive;//Useful to know when its open or closed so you can pause your games update loops etc 
 	public static Func<bool> CrossPromotionPanelAllowedToOpen; //Callback before opening to check if its appropriate to open your specific game. e.g if the game is over.
 	private Camera cam;
@@ -58,20 +58,20 @@ public class CALVAVEX_CrossPromotion : MonoBehaviour
 	}
 
 	/// <summary>
-	/// timeRemaining actually holds the hours elapsed since the last view, not the hours left. It
-	/// returns true when no readable view time has been stored.
+	/// hoursSinceView holds the hours elapsed since the last view. It returns true when no readable
+	/// view time has been stored.
 	/// </summary>
-	static bool IsPastCooldown(out float timeRemaining)
+	static bool IsPastCooldown(out float hoursSinceView)
 	{
 		string dateString = PlayerPrefs.GetString("CrossPromoTime", string.Empty);
 		// Parses the culture-independent text that StoreWasViewed writes.
 		DateTime prevTime;
 		if (dateString == string.Empty || !DateTime.TryParse(dateString, CultureInfo.InvariantCulture, DateTimeStyles.None, out prevTime)) {
-			timeRemaining = hoursBetweenCrossPromoBanners;
+			hoursSinceView = hoursBetweenCrossPromoBanners;
 			return true;
 		}
-		timeRemaining = (float)(DateTime.UtcNow - prevTime).TotalHours;
-		return timeRemaining > hoursBetweenCrossPromoBanners;
+		hoursSinceView = (float)(DateTime.UtcNow - prevTime).TotalHours;
+		return hoursSinceView > hoursBetweenCrossPromoBanners;
 	}
 
 	static void StoreWasViewed()
@@ -114,11 +114,11 @@ public class CALVAVEX_CrossPromotion : MonoBehaviour
 			// First rejects taps outside the banner, measured in pixels around the screen centre.
 			if (Mathf.Abs(Input.mousePosition.x - Screen.width * 0.5f) < bannerWidth * 0.5f) {
 				if (Mathf.Abs(Input.mousePosition.y - Screen.height * 0.5f) < bannerHeight * 0.5f) {
-					Vector3 residual = cam.ScreenToWorldPoint(Input.mousePosition);
+					Vector3 tapWorldPosition = cam.ScreenToWorldPoint(Input.mousePosition);
 					// The cross hit test uses world units with a 0.1 tolerance. Any other tap on
 					// the banner counts as a click-through.
-					if (Mathf.Abs(residual.x - crossButton.position.x) < 0.1f) {
-						if (Mathf.Abs(residual.y - crossButton.position.y) < 0.1f) {
+					if (Mathf.Abs(tapWorldPosition.x - crossButton.position.x) < 0.1f) {
+						if (Mathf.Abs(tapWorldPosition.y - crossButton.position.y) < 0.1f) {
 							if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Cross Promotion: Closed without openning link.");
 							CloseBanner();
 							return;
@@ -191,8 +191,8 @@ public class CALVAVEX_CrossPromotion : MonoBehaviour
 			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Cross Promotion: Aborted early - First time app started (We won't bother players until second attempt)");
 			return;
 		}
-		if (!IsPastCooldown(out tempCooldownRemaining)) {
-			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Cross Promotion: Aborted early - Cooldown remaining: " + tempCooldownRemaining);
+		if (!IsPastCooldown(out hoursSinceLastView)) {
+			if (CALVAVEXWrappersCore.LogLevel >= LogLevel.All) Debug.Log("CALVAVEX Cross Promotion: Aborted early - Cooldown remaining: " + hoursSinceLastView);
 			// Only a banner that is open is closed; the stored view time stays, so the cooldown runs on.
 			Abort();
 			return;
@@ -309,7 +309,7 @@ public class CALVAVEX_CrossPromotion : MonoBehaviour
 			AppLostFocusTime = DateTime.UtcNow; //record the time that the app was paused
 		}
 		else if ((DateTime.UtcNow - AppLostFocusTime).TotalMinutes > 0.5f //see if app was put down for more than 30 seconds
-		         && IsPastCooldown(out tempCooldownRemaining) //have we passed the cooldown time before we want to show cross promotion
+		         && IsPastCooldown(out hoursSinceLastView) //have we passed the cooldown time before we want to show cross promotion
 		         && CrossPromotionPanelAllowedToOpen != null
 		         && CrossPromotionPanelAllowedToOpen()) {
 			CALVAVEX_CrossPromotion.CreateCrossPromotion();

@@ -227,11 +227,11 @@ public class MainMenu : MenuBase
                             spr.color = btn.hover;
                         }
                     }
-                    foreach(UIButton btn1 in humbleButtons)
+                    foreach(UIButton button in humbleButtons)
                     {
-                        btn1.GetComponent<UISprite>().color = btn1.hover;
-                        btn1.defaultColor = btn1.hover;
-                        btn1.disabledColor = btn1.hover;
+                        button.GetComponent<UISprite>().color = button.hover;
+                        button.defaultColor = button.hover;
+                        button.disabledColor = button.hover;
                     }
                 }
             }
@@ -375,7 +375,7 @@ public class MainMenu : MenuBase
 	public void OpenLeaderboards()
 	{
 		CALVAVEX_ScoresAndAchievements.ShowAllLeaderboards();
-		this.SetInput(true);
+		SetInput(true);
 	}
 	
 	public void OpenSettings()

@@ -87,9 +87,9 @@ public class Tutorial : MonoBehaviour
                 lastAnimIndex = (int)animIndex;
                 // Column is the frame's position in its 25-frame sheet mod 5, e.g. frame 37 is
                 // local 12, column 2, row 2.
-                uvRect.x = ((lastAnimIndex % 25) % 5) * frameWidthNormalised;
+                uvRect.x = ((lastAnimIndex % 25) % framesPerRow) * frameWidthNormalised;
                 // Rows count down from the top, since UV y starts at the bottom.
-                uvRect.y = 1 - ((lastAnimIndex % 25) / 5) * frameWidthNormalised- frameWidthNormalised;
+                uvRect.y = 1 - ((lastAnimIndex % 25) / framesPerRow) * frameWidthNormalised- frameWidthNormalised;
                 animFrame.uvRect = uvRect;
             }
             

@@ -37,7 +37,7 @@ public class UIStateManager : MonoSingleton<UIStateManager> {
 	/// this throws. Values outside that range, such as None, give null.
 	/// </summary>
 	public static MenuBase GetMenu(UIMenus menu) {
-		if ((int)menu > -1 && (int)menu < 10) { 
+		if ((int)menu > -1 && (int)menu < (int)UIMenus.MAX) { 
 			return Instance.menuContainers[(int)menu];
 		}
 		return null;
@@ -83,16 +83,16 @@ public class UIStateManager : MonoSingleton<UIStateManager> {
 				}
 			} else if (transitionTimer > 0) {
 				transitionTimer -= Time.deltaTime * fadeSpeed;
-				MenuBase previous = GetPanel(currentMenu);
-				if (previous != null) {
-					previous.SetPanelAlpha(1 - transitionTimer);
+				MenuBase incoming = GetPanel(currentMenu);
+				if (incoming != null) {
+					incoming.SetPanelAlpha(1 - transitionTimer);
 				}
 
-				if (previous == null || transitionTimer <= 0) {
+				if (incoming == null || transitionTimer <= 0) {
 					transitionTimer = 0;
 					nextMenu = UIMenus.None;
-					if (previous != null) {
-						previous.SetScreenState(ScreenState.Open);
+					if (incoming != null) {
+						incoming.SetScreenState(ScreenState.Open);
 					}
 				}
 			}
@@ -100,7 +100,7 @@ public class UIStateManager : MonoSingleton<UIStateManager> {
 	}
 
 	private MenuBase GetPanel(UIMenus state) {
-		return ((int)state > -1 && (int)state < 10) ? menuContainers[(int)state] : null;
+		return ((int)state > -1 && (int)state < (int)UIMenus.MAX) ? menuContainers[(int)state] : null;
 	}
 
 	public static void ForceCloseAllScreens() {
