@@ -25,9 +25,9 @@ public class AudioController : MonoSingleton<AudioController>
 
             // Writing Volume back to itself makes the track reapply the new on/off state to its
             // AudioSource.
-            if (MonoSingleton<AudioController>.Instance.music != null)
+            if (Instance.music != null)
             {
-                MonoSingleton<AudioController>.Instance.music.Volume = MonoSingleton<AudioController>.Instance.music.Volume;
+                Instance.music.Volume = Instance.music.Volume;
             }
         }
     }
@@ -45,16 +45,16 @@ public class AudioController : MonoSingleton<AudioController>
     /// </summary>
     static AudioTrack FindTrack(string trackName, bool oneShot, string extension = "")
     {
-        if (MonoSingleton<AudioController>.Instance.sfx.ContainsKey(trackName))
+        if (Instance.sfx.ContainsKey(trackName))
         {
             if (oneShot)
             {
                 // oneShot restarts this single track instead of overlapping another copy.
-                return MonoSingleton<AudioController>.Instance.sfx[trackName][0];
+                return Instance.sfx[trackName][0];
             }
             else
             {
-                foreach (AudioTrack candidate in MonoSingleton<AudioController>.Instance.sfx[trackName])
+                foreach (AudioTrack candidate in Instance.sfx[trackName])
                 {
                     if (!(candidate.IsPlaying))
                     {
@@ -62,22 +62,22 @@ public class AudioController : MonoSingleton<AudioController>
                     }
                 }
 
-                AudioTrack newResult = GameObject.Instantiate(MonoSingleton<AudioController>.Instance.prefab) as AudioTrack;
+                AudioTrack newResult = GameObject.Instantiate(Instance.prefab);
                 // The clip is loaded from Resources under the extension folder, for example
                 // "Audio/Sfx/name".
                 newResult.SetClip(trackName, extension);
-                newResult.transform.parent = MonoSingleton<AudioController>.Instance.transform;
-                MonoSingleton<AudioController>.Instance.sfx[trackName].Add(newResult);
-                return MonoSingleton<AudioController>.Instance.sfx[trackName][MonoSingleton<AudioController>.Instance.sfx[trackName].Count - 1];
+                newResult.transform.parent = Instance.transform;
+                Instance.sfx[trackName].Add(newResult);
+                return Instance.sfx[trackName][Instance.sfx[trackName].Count - 1];
             }
         }
         else
         {
-            AudioTrack result = GameObject.Instantiate(MonoSingleton<AudioController>.Instance.prefab) as AudioTrack;
+            AudioTrack result = GameObject.Instantiate(Instance.prefab);
             result.SetClip(trackName, extension);
-            result.transform.parent = MonoSingleton<AudioController>.Instance.transform;
-            MonoSingleton<AudioController>.Instance.sfx.Add(trackName, new List<AudioTrack>());
-            MonoSingleton<AudioController>.Instance.sfx[trackName].Add(result);
+            result.transform.parent = Instance.transform;
+            Instance.sfx.Add(trackName, new List<AudioTrack>());
+            Instance.sfx[trackName].Add(result);
             return result;
         }
     }
@@ -86,34 +86,34 @@ public class AudioController : MonoSingleton<AudioController>
 	{
         // The old music fades out over the same time the new one fades in; it is not stopped here,
         // since its own fade stops it on reaching zero.
-        if(MonoSingleton<AudioController>.Instance.music != null && MonoSingleton<AudioController>.Instance.music.IsPlaying)
+        if(Instance.music != null && Instance.music.IsPlaying)
         {
             if (fadeIn <= 0)
             {
-                MonoSingleton<AudioController>.Instance.music.Volume = 0f;
+                Instance.music.Volume = 0f;
             }
             else
             {
-                MonoSingleton<AudioController>.Instance.music.SetFade(MonoSingleton<AudioController>.Instance.music.Volume, 0f, fadeIn);
+                Instance.music.SetFade(Instance.music.Volume, 0f, fadeIn);
             }
         }
         
         // Music is looked up as a oneShot, so replaying the same name reuses and restarts that one
         // track.
-        MonoSingleton<AudioController>.Instance.music = FindTrack(trackName, true, "Music");
+        Instance.music = FindTrack(trackName, true, "Music");
         // Looping music is muted rather than stopped when audio is turned off, so it can resume.
-        MonoSingleton<AudioController>.Instance.music.Loop = true;
+        Instance.music.Loop = true;
         if (fadeIn <= 0)
         {
-            MonoSingleton<AudioController>.Instance.music.Volume = volume;
+            Instance.music.Volume = volume;
         }
         else
         {
-            MonoSingleton<AudioController>.Instance.music.SetFade(0f, volume, fadeIn);
+            Instance.music.SetFade(0f, volume, fadeIn);
         }
 
-        MonoSingleton<AudioController>.Instance.music.Play();
-		return MonoSingleton<AudioController>.Instance.music;
+        Instance.music.Play();
+		return Instance.music;
 	}
 
     /// <summary>
@@ -122,24 +122,24 @@ public class AudioController : MonoSingleton<AudioController>
     /// </summary>
     public static void StopMusic(float fadeTime)
     {
-        if (!MonoSingleton<AudioController>.Instance.music.IsPlaying)
+        if (!Instance.music.IsPlaying)
         {
             return;
         }
 
         if (fadeTime > 0f)
         {            
-            MonoSingleton<AudioController>.Instance.music.SetFade(MonoSingleton<AudioController>.Instance.music.Volume, 0f, fadeTime);
+            Instance.music.SetFade(Instance.music.Volume, 0f, fadeTime);
         }
         else
         {
-            MonoSingleton<AudioController>.Instance.music.Stop();
+            Instance.music.Stop();
         }
     }
 
     public static AudioTrack GetMusic()
     {
-        return MonoSingleton<AudioController>.Instance.music;
+        return Instance.music;
     }
 
 	public static AudioTrack Play(string trackName, float volume = 1f, float fadeIn = 0f, bool oneShot = false)
@@ -156,19 +156,19 @@ public class AudioController : MonoSingleton<AudioController>
             return null;
         }
 
-        AudioTrack obj = FindTrack(trackName, oneShot, extension);
+        AudioTrack track = FindTrack(trackName, oneShot, extension);
 		if (fadeIn <= 0)
         {
-			obj.Volume = volume;
+			track.Volume = volume;
         }
 		else
         {
 			// A fade starts from silence and rises to the requested volume.
-			obj.SetFade(0f, volume, fadeIn);
+			track.SetFade(0f, volume, fadeIn);
         }
         
-        obj.Play();
-		return obj;
+        track.Play();
+		return track;
 	}
 
 	/// <summary>
@@ -176,20 +176,20 @@ public class AudioController : MonoSingleton<AudioController>
 	/// </summary>
 	public static void Stop (string trackName, float fadeTime = 0f)
 	{
-        if (!MonoSingleton<AudioController>.Instance.sfx.ContainsKey(trackName))
+        if (!Instance.sfx.ContainsKey(trackName))
             return;
 
-        foreach (AudioTrack value in MonoSingleton<AudioController>.Instance.sfx[trackName])
+        foreach (AudioTrack track in Instance.sfx[trackName])
         {
-			if (value.IsPlaying)
+			if (track.IsPlaying)
             {
                 if (fadeTime > 0)
                 {
-                    value.SetFade(value.Volume, 0f, fadeTime);
+                    track.SetFade(track.Volume, 0f, fadeTime);
                 }
                 else
                 {
-					value.Stop ();
+					track.Stop ();
                 }
             }
         }
@@ -201,18 +201,18 @@ public class AudioController : MonoSingleton<AudioController>
     /// </summary>
     public static AudioTrack GetSound(string trackName, bool oneshot)
     {
-        if (MonoSingleton<AudioController>.Instance.sfx.ContainsKey(trackName))
+        if (Instance.sfx.ContainsKey(trackName))
         {
             if (oneshot)
             {
-                return MonoSingleton<AudioController>.Instance.sfx[trackName][0];
+                return Instance.sfx[trackName][0];
             }
 
-            foreach (AudioTrack value in MonoSingleton<AudioController>.Instance.sfx[trackName])
+            foreach (AudioTrack track in Instance.sfx[trackName])
             {
-                if (value.IsPlaying)
+                if (track.IsPlaying)
                 {
-                    return value;
+                    return track;
                 }
             }
         }

@@ -31,8 +31,8 @@ public class Collectable : BaseEntity
 
     protected virtual void OnTriggerEnter(Collider c)
     {
-        // Layer 8 is assumed to carry a BaseMoon component.
-        if (c.gameObject.layer == 8)
+        // The Moon layer is assumed to carry a BaseMoon component.
+        if (c.gameObject.layer == Layers.Moon)
         {
             Colected();
             c.GetComponent<BaseMoon>().CollectableCollected(this);

@@ -114,15 +114,15 @@ public class LevelManager : MonoSingleton<LevelManager>
 
     private static void InstantiateTrack(int playerID)
 	{
-		tracks[playerID] = (Track)Instantiate(MonoSingleton<LevelManager>.Instance.tracksPrefab);
-		tracks[playerID].transform.parent = MonoSingleton<LevelManager>.Instance.tracksContainer;
+		tracks[playerID] = Instantiate(Instance.tracksPrefab);
+		tracks[playerID].transform.parent = Instance.tracksContainer;
 		// Tracks are spaced 300 units apart on X, starting at 300, so their worlds do not overlap.
-		tracks[playerID].transform.position = new Vector3((1.0f + (float)playerID) * 300.0f, 0.0f, 0.0f);
+		tracks[playerID].transform.position = new Vector3((1.0f + playerID) * 300.0f, 0.0f, 0.0f);
 		tracks[playerID].SetPlayerID(playerID);
 		tracks[playerID].Pause(true);
 		
-		tracks[playerID].scoreManager = (TrackScoreManager)Instantiate(MonoSingleton<LevelManager>.Instance.trackScoreManagerPrefab);
-		tracks[playerID].scoreManager.transform.parent = MonoSingleton<LevelManager>.Instance.trackScoreManagerContainer;
+		tracks[playerID].scoreManager = Instantiate(Instance.trackScoreManagerPrefab);
+		tracks[playerID].scoreManager.transform.parent = Instance.trackScoreManagerContainer;
 		tracks[playerID].scoreManager.transform.localPosition = Vector3.zero;
 		tracks[playerID].scoreManager.transform.localScale = Vector3.one;
 
@@ -209,7 +209,7 @@ public class LevelManager : MonoSingleton<LevelManager>
 		if (playerID < 0)
 			return Color.white;
 
-		return MonoSingleton<LevelManager>.Instance.multiplayerColors[playerID % MonoSingleton<LevelManager>.Instance.multiplayerColors.Length];
+		return Instance.multiplayerColors[playerID % Instance.multiplayerColors.Length];
 	}
 
 	[SerializeField] private Color[] multiplayerColors = null;
@@ -295,7 +295,7 @@ public class LevelManager : MonoSingleton<LevelManager>
 		// Solo runs take the screenshot before the tracks are cleared. Multiplayer scores are
 		// stored first, with -1 for disconnected slots.
 		if(Settings.GameMode == GameMode.SinglePlayer)
-			MonoSingleton<LevelManager>.Instance.CaptureBestEvent();
+			Instance.CaptureBestEvent();
 		else
 		{
 			for(int i = 0;i < tracks.Length;i++)
@@ -316,26 +316,26 @@ public class LevelManager : MonoSingleton<LevelManager>
 			}
 		}
 		
-		MonoSingleton<LevelManager>.Instance.ResetPlayers(true);
+		Instance.ResetPlayers(true);
 
 		allOnOneTop = 0.0f;
 		
-		MonoSingleton<LevelManager>.Instance.endGameTimer = 0.0f;
-		MonoSingleton<LevelManager>.Instance.startGameTransitionTimer = 0.0f;
-		MonoSingleton<LevelManager>.Instance.Init();
+		Instance.endGameTimer = 0.0f;
+		Instance.startGameTransitionTimer = 0.0f;
+		Instance.Init();
 	}
 
 	public static void StartLevel()
 	{
 		Playing = true;
 		
-		MonoSingleton<LevelManager>.Instance.levelDuration = 0.0f;
-		MonoSingleton<LevelManager>.Instance.highestDistance = 0.0f;
+		Instance.levelDuration = 0.0f;
+		Instance.highestDistance = 0.0f;
 		
-		MonoSingleton<LevelManager>.Instance.ResetPlayers(false);
+		Instance.ResetPlayers(false);
 
-		MonoSingleton<LevelManager>.Instance.runAtLeastOnce = true;
-		MonoSingleton<LevelManager>.Instance.startGameTransitionTimer = 0.5f;
+		Instance.runAtLeastOnce = true;
+		Instance.startGameTransitionTimer = 0.5f;
 		InputManager.CancelInput(0.5f);
 
 
@@ -353,7 +353,7 @@ public class LevelManager : MonoSingleton<LevelManager>
 			}
 		}
 
-	    MonoSingleton<LevelManager>.Instance.levelDuration = 0.0f;
+	    Instance.levelDuration = 0.0f;
 
 		// With exactly one player connected, the tutorial starts on that player's moon.
 		if (GetNumConnectedPlayers() == 1)
@@ -362,7 +362,7 @@ public class LevelManager : MonoSingleton<LevelManager>
 			{
 				if (tracks[i].IsPlayerConnected)
 				{
-					MonoSingleton<LevelManager>.Instance.SetTutorial(true, tracks[i].moon);
+					Instance.SetTutorial(true, tracks[i].moon);
 				}
 			}   
 		}
@@ -808,11 +808,11 @@ public class LevelManager : MonoSingleton<LevelManager>
 			}
 		}
 		endGame = true;
-		MonoSingleton<LevelManager>.Instance.endGameTimer = endTimer;
+		Instance.endGameTimer = endTimer;
 		
 		// Music slows down and fades toward 0.125 over 1.5 seconds, then stops, with its pitch set
 		// back to 1.
-		MonoSingleton<LevelManager>.Instance.StartCoroutine(MonoSingleton<LevelManager>.Instance.FadeVolumeAndPitch(SlowdownDuration, 0.125f, AudioController.GetMusic().Source));
+		Instance.StartCoroutine(Instance.FadeVolumeAndPitch(SlowdownDuration, 0.125f, AudioController.GetMusic().Source));
 	}
 	
 	public static void KillPlayerIfAllOthersDead()
@@ -1033,7 +1033,7 @@ public class LevelManager : MonoSingleton<LevelManager>
 	
 	public static Texture2D GetLastScreenshot()
 	{
-		return MonoSingleton<LevelManager>.Instance.capturedImage;
+		return Instance.capturedImage;
 	}
 	
 	private float lastHeight;

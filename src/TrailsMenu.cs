@@ -13,7 +13,7 @@ public class TrailsMenu : CustomiseMenu
 
     protected override CustomiseButton InitialiseButton(CustomiseMenu menu, GameObject buttonPrefab, int index)
     {
-        TrailButton buttonComponent = (Instantiate(buttonPrefab) as GameObject).AddComponent<TrailButton>();
+        TrailButton buttonComponent = Instantiate(buttonPrefab).AddComponent<TrailButton>();
         buttonComponent.myTrail = (TrailType)index;
         buttonComponent.Init(menu);
 
@@ -41,7 +41,7 @@ public class TrailsMenu : CustomiseMenu
     protected override int GetLength()
     {
         // Number of trail buttons the base menu asks this class to build.
-        return 10;
+        return (int)TrailType.MAX;
     }
     
 
