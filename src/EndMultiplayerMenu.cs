@@ -104,13 +104,13 @@ public class EndMultiplayerMenu : MenuBase
 		float start = -(panel.width - 150) * 0.5f;
 		float size = (panel.width - 150) / (LevelManager.Players + 1);
 
-		int t = 0;
+		int slot = 0;
 
 		for(int i = 0; i < moons.Length; i++) {
 			if(scores[i] > 0) {
-				t++;
+				slot++;
 
-				moons[i].cachedTransform.localPosition = new Vector3(start + size * t, moons[i].cachedTransform.localPosition.y, moons[i].cachedTransform.localPosition.z);
+				moons[i].cachedTransform.localPosition = new Vector3(start + size * slot, moons[i].cachedTransform.localPosition.y, moons[i].cachedTransform.localPosition.z);
 
 				moons[i].sprite2D = CustomisationManager.GetCharacter(Settings.MultiplayerCharacters[i]).thumbnail;
 				moons[i].width = (int)(moons[i].sprite2D.textureRect.width * 0.5f);

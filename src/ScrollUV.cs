@@ -5,7 +5,7 @@ public class ScrollUV : MonoBehaviour
 	new Transform transform;
     
 
-	Material m;
+	Material material;
 	Vector2 offset;
 
 	public Vector2 offsetScale = Vector3.one;
@@ -13,11 +13,11 @@ public class ScrollUV : MonoBehaviour
 	{
 		transform = GetComponent<Transform>();
 		
-		m = GetComponent<Renderer>().material;
+		material = GetComponent<Renderer>().material;
         // Makes texture offset track world position, corrected for the material's tiling and the
         // object's scale.
-        offsetScale.x = offsetScale.x * m.GetTextureScale("_MainTex").x / transform.localScale.x;
-        offsetScale.y = offsetScale.y * m.GetTextureScale("_MainTex").y / transform.localScale.y;
+        offsetScale.x = offsetScale.x * material.GetTextureScale("_MainTex").x / transform.localScale.x;
+        offsetScale.y = offsetScale.y * material.GetTextureScale("_MainTex").y / transform.localScale.y;
 
     }
     void Update()
@@ -25,6 +25,6 @@ public class ScrollUV : MonoBehaviour
         // Ties the texture to world space, so the texture seems to stay put as the object moves.
         offset.x = transform.position.x * offsetScale.x;
         offset.y = transform.position.y * offsetScale.y;
-        m.SetTextureOffset("_MainTex", offset);
+        material.SetTextureOffset("_MainTex", offset);
     }
 }
