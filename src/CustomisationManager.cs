@@ -186,7 +186,7 @@ public class CustomisationManager : MonoSingleton<CustomisationManager>
             Settings.PlayerTrail = TrailType.ThreeLine;
         }
 
-        MonoSingleton<UIMoon>.Instance.SetTrailTheme();
+        UIMoon.Instance.SetTrailTheme();
     }
     #endregion
 

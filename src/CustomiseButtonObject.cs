@@ -87,8 +87,8 @@ public class CustomiseButtonObject : MonoBehaviour {
 
 		// Note the colour choice: enabled (unlocked) uses customisableBGLocked, locked uses
 		// customisableBGUnlocked.
-		bg.color = enabled? MonoSingleton<CustomisationManager>.Instance.customisableBGLocked : 
-							MonoSingleton<CustomisationManager>.Instance.customisableBGUnlocked;
+		bg.color = enabled? CustomisationManager.Instance.customisableBGLocked : 
+							CustomisationManager.Instance.customisableBGUnlocked;
 	}
 
 	public void SetButtonHighlight(bool selected, bool newlyUnlocked)

@@ -43,7 +43,7 @@ public class MainMenu : MenuBase
 		CustomisationManager.SetTheme();
 
 		//Init the ui moon (makes it do its moony stuff)
-		MonoSingleton<UIMoon>.Instance.Init();
+		UIMoon.Instance.Init();
 
 		SetInput(false);
 
@@ -181,14 +181,14 @@ public class MainMenu : MenuBase
         
         if(CustomisationManager.ThemeAssets.MenuMoonSprite != null)
         {
-            MonoSingleton<UIMoon>.Instance.renderer.sprite = CustomisationManager.ThemeAssets.MenuMoonSprite;
+            UIMoon.Instance.renderer.sprite = CustomisationManager.ThemeAssets.MenuMoonSprite;
         }
         else
         {
-            MonoSingleton<UIMoon>.Instance.renderer.sprite = CustomisationManager.NormalThemeAssets.MenuMoonSprite;
+            UIMoon.Instance.renderer.sprite = CustomisationManager.NormalThemeAssets.MenuMoonSprite;
         }
         
-        MonoSingleton<UIMoon>.Instance.SetTrailTheme();
+        UIMoon.Instance.SetTrailTheme();
         
         LevelManager.SetCelestialBodiesSprites(
             CustomisationManager.ThemeAssets.NodeSprites.Length > 0 ? 
@@ -263,7 +263,7 @@ public class MainMenu : MenuBase
 
 		ShowBanner();
 
-		MonoSingleton<UIMoon>.Instance.Play();
+		UIMoon.Instance.Play();
 
 		CALVAVEX_Analytics.LogScreen("main-menu");
 	}
@@ -343,7 +343,7 @@ public class MainMenu : MenuBase
 
 		LevelManager.StartLevel();
 
-		MonoSingleton<UIMoon>.Instance.Stop();
+		UIMoon.Instance.Stop();
 	}
 
 	public void StartSingleplayer()

@@ -22,12 +22,12 @@ public class PauseDialog : MonoBehaviour
 	public void Resume()
 	{
 		dialog.SetActive(false);
-		MonoSingleton<LevelManager>.Instance.UnPause();
+		LevelManager.Instance.UnPause();
 	}
 
 	public void Quit()
 	{
 		dialog.SetActive(false);
-		MonoSingleton<LevelManager>.Instance.EndGame();
+		LevelManager.Instance.EndGame();
 	}
 }

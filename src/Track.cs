@@ -108,7 +108,7 @@ public class Track : MonoBehaviour
 		vertCamera.Reset(0f, gameCameraSize);
 		levelEdge.Init();
 
-		LevelManager level = MonoSingleton<LevelManager>.Instance;
+		LevelManager level = LevelManager.Instance;
 		moon = Instantiate(level.grapplemoonPrefab);
 		moon.grapple = Instantiate(level.grapplePrefab);
 		moon.orbitCircle = Instantiate(level.gravityRingPrefab);
