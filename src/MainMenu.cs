@@ -329,12 +329,12 @@ public class MainMenu : MenuBase
         {
             if(CustomisationManager.ThemeAssets.VocoderAudioTracks.Length == 0)
             {
-                AudioController.Play(CustomisationManager.NormalThemeAssets.VocoderAudioTracks[UnityEngine.Random.Range(0, CustomisationManager.NormalThemeAssets.VocoderAudioTracks.Length)], 
+                AudioController.Play(CustomisationManager.NormalThemeAssets.VocoderAudioTracks[Random.Range(0, CustomisationManager.NormalThemeAssets.VocoderAudioTracks.Length)], 
                         CustomisationManager.NormalThemeAssets.VocoderAudioExtension, 1f, 0f);
             }
             else
             {
-                AudioController.Play(CustomisationManager.ThemeAssets.VocoderAudioTracks[UnityEngine.Random.Range(0, CustomisationManager.ThemeAssets.VocoderAudioTracks.Length)], 
+                AudioController.Play(CustomisationManager.ThemeAssets.VocoderAudioTracks[Random.Range(0, CustomisationManager.ThemeAssets.VocoderAudioTracks.Length)], 
                         CustomisationManager.ThemeAssets.VocoderAudioExtension, 1f, 0f);
             }
         }
